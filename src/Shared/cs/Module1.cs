@@ -42,359 +42,319 @@ internal unsafe partial class Module1
     [FixedAddressValueType]
     internal static delegate*<void>* __onexitend_app_domain;
 
-    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig),
+    [DllImport("msvcr90.dll", SetLastError = true, CallingConvention = CallingConvention.Cdecl),
      SuppressUnmanagedCodeSecurity]
     public static extern void* _getFiberPtrId();
 
-    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl),
+    [DllImport("msvcr90.dll", SetLastError = true, CallingConvention = CallingConvention.Cdecl),
      SuppressUnmanagedCodeSecurity]
     public static extern void _amsg_exit(int param1);
 
-    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig),
+    [DllImport("msvcr90.dll", SetLastError = true, CallingConvention = CallingConvention.Cdecl),
      SuppressUnmanagedCodeSecurity]
     public static extern void __security_init_cookie();
 
-    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.StdCall),
-     SuppressUnmanagedCodeSecurity]
-    public static extern void Sleep(uint param1);
+    [SuppressUnmanagedCodeSecurity]
+    public static partial void Sleep(uint param1);
 
-    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl),
+    [DllImport("msvcm90.dll", SetLastError = true, CallingConvention = CallingConvention.Cdecl),
      SuppressUnmanagedCodeSecurity]
     public static extern void ThrowModuleLoadException(string param1, Exception param2);
 
-    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl),
+    [DllImport("msvcm90.dll", SetLastError = true, CallingConvention = CallingConvention.Cdecl),
      SuppressUnmanagedCodeSecurity]
     public static extern void ThrowModuleLoadException(string param1);
 
-    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl),
+    [DllImport("msvcm90.dll", SetLastError = true, CallingConvention = CallingConvention.Cdecl),
      SuppressUnmanagedCodeSecurity]
     public static extern void RaiseModuleFailure();
 
-    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl),
+    [DllImport("msvcm90.dll", SetLastError = true, CallingConvention = CallingConvention.Cdecl),
      SuppressUnmanagedCodeSecurity]
     public static extern void ThrowNestedModuleLoadException(Exception param1, Exception param2);
 
-    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl),
+    [DllImport("msvcm90.dll", SetLastError = true, CallingConvention = CallingConvention.Cdecl),
      SuppressUnmanagedCodeSecurity]
     public static extern void RegisterModuleUninitializer(EventHandler param1);
 
-    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl),
+    [DllImport("msvcr90.dll", SetLastError = true, CallingConvention = CallingConvention.Cdecl),
      SuppressUnmanagedCodeSecurity]
     public static extern void _cexit();
 
-    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl),
+    [DllImport("msvcr90.dll", SetLastError = true, CallingConvention = CallingConvention.Cdecl),
      SuppressUnmanagedCodeSecurity]
     public static extern void terminate();
 
-    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl),
+    [DllImport("msvcr90.dll", SetLastError = true, CallingConvention = CallingConvention.Cdecl),
      SuppressUnmanagedCodeSecurity]
     public static extern void* _encode_pointer(void* param1);
 
-    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl),
+    [DllImport("msvcr90.dll", SetLastError = true, CallingConvention = CallingConvention.Cdecl),
      SuppressUnmanagedCodeSecurity]
     public static extern void* _decode_pointer(void* param1);
 
-    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl),
+    [DllImport("msvcr90.dll", SetLastError = true, CallingConvention = CallingConvention.Cdecl),
      SuppressUnmanagedCodeSecurity]
     public static extern void* _encoded_null();
 
-    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl),
+    [DllImport("msvcr90.dll", SetLastError = true, CallingConvention = CallingConvention.Cdecl),
      SuppressUnmanagedCodeSecurity]
     public static extern int __FrameUnwindFilter(_EXCEPTION_POINTERS* ep);
 
-    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.ThisCall),
+    [DllImport("msvcp90.dll", SetLastError = true, CallingConvention = CallingConvention.ThisCall),
      SuppressUnmanagedCodeSecurity]
     public static extern sbyte* GetExceptionMessage(std.exception* _this);
 
-    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.ThisCall),
+    [DllImport("msvcp90.dll", SetLastError = true, CallingConvention = CallingConvention.ThisCall),
      SuppressUnmanagedCodeSecurity]
     public static extern void DestroyException(std.exception* _this);
 
-    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.ThisCall),
+    [DllImport("msvcp90.dll", SetLastError = true, CallingConvention = CallingConvention.ThisCall),
      SuppressUnmanagedCodeSecurity]
     public static extern std.exception* ConstructException(std.exception* _this, std.exception* param2);
 
-    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.ThisCall),
+    [DllImport("msvcp90.dll", SetLastError = true, CallingConvention = CallingConvention.ThisCall),
      SuppressUnmanagedCodeSecurity]
     public static extern std.exception* ConstructException(std.exception* _this, sbyte** param2);
 
-    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.ThisCall),
+    [DllImport("msvcp90.dll", SetLastError = true, CallingConvention = CallingConvention.ThisCall),
      SuppressUnmanagedCodeSecurity]
     public static extern sbyte* GetNarrowStringChars(std.NarrowString* _this);
 
-    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.ThisCall),
+    [DllImport("msvcp90.dll", SetLastError = true, CallingConvention = CallingConvention.ThisCall),
      SuppressUnmanagedCodeSecurity]
     public static extern std.NarrowString* ConstructNarrowString(std.NarrowString* _this, std.NarrowString* param1);
 
-    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl),
-     SuppressUnmanagedCodeSecurity]
-    public static extern void _invalid_parameter_noinfo();
+    [SuppressUnmanagedCodeSecurity]
+    public static partial void _invalid_parameter_noinfo();
 
-    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.ThisCall),
+    [DllImport("msvcp90.dll", SetLastError = true, CallingConvention = CallingConvention.ThisCall),
      SuppressUnmanagedCodeSecurity]
     public static extern std.exception* ConstructException(std.exception* _this);
 
-    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.ThisCall),
+    [DllImport("msvcp90.dll", SetLastError = true, CallingConvention = CallingConvention.ThisCall),
      SuppressUnmanagedCodeSecurity]
     public static extern void DestroyNarrowString(std.NarrowString* _this);
 
-    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.ThisCall),
+    [DllImport("msvcp90.dll", SetLastError = true, CallingConvention = CallingConvention.ThisCall),
      SuppressUnmanagedCodeSecurity]
     public static extern std.NarrowString* ConstructNarrowString(std.NarrowString* _this, sbyte* param2);
 
-    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.StdCall),
+    [DllImport("msvcr90.dll", SetLastError = true, CallingConvention = CallingConvention.StdCall),
      SuppressUnmanagedCodeSecurity]
     public static extern void _CxxThrowException(void* param1, _s__ThrowInfo* param2);
 
-    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl),
-     SuppressUnmanagedCodeSecurity]
-    public static extern void delete(void* param1);
+    [SuppressUnmanagedCodeSecurity]
+    public static partial void delete(void* param1);
 
-    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl),
-     SuppressUnmanagedCodeSecurity]
-    public static extern void* @new(uint param1);
+    [SuppressUnmanagedCodeSecurity]
+    public static partial void* @new(uint param1);
 
-    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl),
-     SuppressUnmanagedCodeSecurity]
-    public static extern void DeleteArray(void* param1);
+    [SuppressUnmanagedCodeSecurity]
+    public static partial void DeleteArray(void* param1);
 
-    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl),
+    [DllImport("msvcr90.dll", SetLastError = true, CallingConvention = CallingConvention.Cdecl),
      SuppressUnmanagedCodeSecurity]
     public static extern void __CxxUnregisterExceptionObject(void* param1, int param2);
 
-    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl),
+    [DllImport("msvcr90.dll", SetLastError = true, CallingConvention = CallingConvention.Cdecl),
      SuppressUnmanagedCodeSecurity]
     public static extern int __CxxQueryExceptionSize();
 
-    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl),
+    [DllImport("msvcr90.dll", SetLastError = true, CallingConvention = CallingConvention.Cdecl),
      SuppressUnmanagedCodeSecurity]
     public static extern int __CxxDetectRethrow(void* param1);
 
-    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl),
+    [DllImport("msvcr90.dll", SetLastError = true, CallingConvention = CallingConvention.Cdecl),
      SuppressUnmanagedCodeSecurity]
     public static extern int __CxxRegisterExceptionObject(void* param1, void* param2);
 
-    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl),
+    [DllImport("msvcr90.dll", SetLastError = true, CallingConvention = CallingConvention.Cdecl),
      SuppressUnmanagedCodeSecurity]
     public static extern int __CxxExceptionFilter(void* param1, void* param2, int param3, void* param4);
 
-    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.StdCall),
+    [DllImport("kernel32.dll", SetLastError = true, CallingConvention = CallingConvention.StdCall),
      SuppressUnmanagedCodeSecurity]
     public static extern int GetDiskFreeSpaceExW(char* param1, _ULARGE_INTEGER* param2, _ULARGE_INTEGER* param3, _ULARGE_INTEGER* param4);
 
-    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl),
-     SuppressUnmanagedCodeSecurity]
-    public static extern int memcmp(void* param1, void* param2, uint param3);
+    [SuppressUnmanagedCodeSecurity]
+    public static partial int memcmp(void* param1, void* param2, uint param3);
 
-    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.StdCall),
-     SuppressUnmanagedCodeSecurity]
-    public static extern char* lstrcpynW(char* param1, char* param2, int param3);
+    [SuppressUnmanagedCodeSecurity]
+    public static partial char* lstrcpynW(char* param1, char* param2, int param3);
 
-    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.StdCall),
-     SuppressUnmanagedCodeSecurity]
-    public static extern void CoTaskMemFree(void* param1);
+    [SuppressUnmanagedCodeSecurity]
+    public static partial void CoTaskMemFree(void* param1);
 
-    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.StdCall),
-     SuppressUnmanagedCodeSecurity]
-    public static extern int CoCreateInstance(_GUID* param1, IUnknown* param2, uint param3, _GUID* param4, void** param5);
+    [SuppressUnmanagedCodeSecurity]
+    public static partial int CoCreateInstance(_GUID* param1, IUnknown* param2, uint param3, _GUID* param4, void** param5);
 
-    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.StdCall),
-     SuppressUnmanagedCodeSecurity]
-    public static extern uint GetTickCount();
+    [SuppressUnmanagedCodeSecurity]
+    public static partial uint GetTickCount();
 
-    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.StdCall),
-     SuppressUnmanagedCodeSecurity]
-    public static extern int GetTimeFormatW(uint param1, uint param2, _SYSTEMTIME* param3, char* param4, char* param5, int param6);
+    [SuppressUnmanagedCodeSecurity]
+    public static partial int GetTimeFormatW(uint param1, uint param2, _SYSTEMTIME* param3, char* param4, char* param5, int param6);
 
-    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl),
-     SuppressUnmanagedCodeSecurity]
-    public static extern int fflush(_iobuf* param1);
+    [SuppressUnmanagedCodeSecurity]
+    public static partial int fflush(_iobuf* param1);
 
-    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl),
-     SuppressUnmanagedCodeSecurity]
-    public static extern int fclose(_iobuf* param1);
+    [SuppressUnmanagedCodeSecurity]
+    public static partial int fclose(_iobuf* param1);
 
-    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl),
-     SuppressUnmanagedCodeSecurity]
-    public static extern int _wfopen_s(_iobuf** param1, char* param2, char* param3);
+    [SuppressUnmanagedCodeSecurity]
+    public static partial int _wfopen_s(_iobuf** param1, char* param2, char* param3);
 
-    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl),
-     SuppressUnmanagedCodeSecurity]
-    public static extern int memmove_s(void* param1, uint param2, void* param3, uint param4);
+    [SuppressUnmanagedCodeSecurity]
+    public static partial int memmove_s(void* param1, uint param2, void* param3, uint param4);
 
-    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl),
-     SuppressUnmanagedCodeSecurity]
-    public static extern int _localtime64_s(tm* param1, long* param2);
+    [SuppressUnmanagedCodeSecurity]
+    public static partial int _localtime64_s(tm* param1, long* param2);
 
-    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl),
-     SuppressUnmanagedCodeSecurity]
-    public static extern long _mktime64(tm* param1);
+    [SuppressUnmanagedCodeSecurity]
+    public static partial long _mktime64(tm* param1);
 
-    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.ThisCall),
+    [DllImport("msvcp90.dll", SetLastError = true, CallingConvention = CallingConvention.ThisCall),
      SuppressUnmanagedCodeSecurity]
     public static extern uint FindInWideString(std.WideString* _this, char* param1, uint param2);
 
-    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.ThisCall),
+    [DllImport("msvcp90.dll", SetLastError = true, CallingConvention = CallingConvention.ThisCall),
      SuppressUnmanagedCodeSecurity]
     public static extern int CompareWideStrings(std.WideString* _this, std.WideString* param1);
 
-    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.ThisCall),
+    [DllImport("msvcp90.dll", SetLastError = true, CallingConvention = CallingConvention.ThisCall),
      SuppressUnmanagedCodeSecurity]
     public static extern std.WideString* AssignWideString(std.WideString* _this, std.WideString* param1);
 
-    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.ThisCall),
+    [DllImport("msvcp90.dll", SetLastError = true, CallingConvention = CallingConvention.ThisCall),
      SuppressUnmanagedCodeSecurity]
     public static extern void SwapWideStrings(std.WideString* _this, std.WideString* param1);
 
-    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.ThisCall),
+    [DllImport("msvcp90.dll", SetLastError = true, CallingConvention = CallingConvention.ThisCall),
      SuppressUnmanagedCodeSecurity]
     public static extern std.WideString* ConstructWideString(std.WideString* _this);
 
-    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.ThisCall),
+    [DllImport("msvcp90.dll", SetLastError = true, CallingConvention = CallingConvention.ThisCall),
      SuppressUnmanagedCodeSecurity]
     public static extern std.WideString* ConstructWideString(std.WideString* _this, std.WideString* param1);
 
-    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.StdCall),
-     SuppressUnmanagedCodeSecurity]
-    public static extern int DefWindowProcW(HWND__* param1, uint Msg, uint wParam, int lParam);
+    [SuppressUnmanagedCodeSecurity]
+    public static partial int DefWindowProcW(HWND__* param1, uint Msg, uint wParam, int lParam);
 
-    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.StdCall),
-     SuppressUnmanagedCodeSecurity]
-    public static extern int GetWindowLongW(HWND__* param1, int _Index);
+    [SuppressUnmanagedCodeSecurity]
+    public static partial int GetWindowLongW(HWND__* param1, int _Index);
 
-    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.StdCall),
-     SuppressUnmanagedCodeSecurity]
-    public static extern int UnregisterClassW(char* param1, HINSTANCE__* param2);
+    [SuppressUnmanagedCodeSecurity]
+    public static partial int UnregisterClassW(char* param1, HINSTANCE__* param2);
 
-    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.StdCall),
-     SuppressUnmanagedCodeSecurity]
-    public static extern int DestroyWindow(HWND__* param1);
+    [SuppressUnmanagedCodeSecurity]
+    public static partial int DestroyWindow(HWND__* param1);
 
-    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.StdCall),
-     SuppressUnmanagedCodeSecurity]
-    public static extern HWND__* CreateWindowExW(uint param1, char* param2, char* param3, uint param4, int param5, int param6, int param7, int param8, HWND__* param9, HMENU__* param10, HINSTANCE__* param11, void* param12);
+    [SuppressUnmanagedCodeSecurity]
+    public static partial HWND__* CreateWindowExW(uint param1, char* param2, char* param3, uint param4, int param5, int param6, int param7, int param8, HWND__* param9, HMENU__* param10, HINSTANCE__* param11, void* param12);
 
-    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.StdCall),
-     SuppressUnmanagedCodeSecurity]
-    public static extern ushort RegisterClassW(tagWNDCLASSW* param1);
+    [SuppressUnmanagedCodeSecurity]
+    public static partial ushort RegisterClassW(tagWNDCLASSW* param1);
 
-    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.ThisCall),
+    [DllImport("msvcp90.dll", SetLastError = true, CallingConvention = CallingConvention.ThisCall),
      SuppressUnmanagedCodeSecurity]
     public static extern void DestroyWideString(std.WideString* _this);
 
-    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.ThisCall),
+    [DllImport("msvcp90.dll", SetLastError = true, CallingConvention = CallingConvention.ThisCall),
      SuppressUnmanagedCodeSecurity]
     public static extern std.WideString* ConstructWideString(std.WideString* _this, char* param2);
 
-    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.StdCall),
-     SuppressUnmanagedCodeSecurity]
-    public static extern void SysFreeString(char* param1);
+    [SuppressUnmanagedCodeSecurity]
+    public static partial void SysFreeString(char* param1);
 
-    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.StdCall),
-     SuppressUnmanagedCodeSecurity]
-    public static extern char* SysAllocString(char* param1);
+    [SuppressUnmanagedCodeSecurity]
+    public static partial char* SysAllocString(char* param1);
 
-    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.StdCall),
+    [DllImport("ole32.dll", SetLastError = true, CallingConvention = CallingConvention.StdCall),
      SuppressUnmanagedCodeSecurity]
     public static extern int CreateItemMoniker(char* param1, char* param2, IMoniker** param3);
 
-    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.StdCall),
+    [DllImport("kernel32.dll", SetLastError = true, CallingConvention = CallingConvention.StdCall),
      SuppressUnmanagedCodeSecurity]
     public static extern uint GetCurrentProcessId();
 
-    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.StdCall),
+    [DllImport("ole32.dll", SetLastError = true, CallingConvention = CallingConvention.StdCall),
      SuppressUnmanagedCodeSecurity]
     public static extern int GetRunningObjectTable(uint param1, IRunningObjectTable** param2);
 
-    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.StdCall),
+    [DllImport("ole32.dll", SetLastError = true, CallingConvention = CallingConvention.StdCall),
      SuppressUnmanagedCodeSecurity]
     public static extern int StringFromGUID2(_GUID* param1, char* param2, int param3);
 
-    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.StdCall),
-     SuppressUnmanagedCodeSecurity]
-    public static extern int InterlockedDecrement(int* param1);
+    [SuppressUnmanagedCodeSecurity]
+    public static partial int InterlockedDecrement(int* param1);
 
-    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.StdCall),
-     SuppressUnmanagedCodeSecurity]
-    public static extern int InterlockedIncrement(int* param1);
+    [SuppressUnmanagedCodeSecurity]
+    public static partial int InterlockedIncrement(int* param1);
 
-    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.StdCall),
-     SuppressUnmanagedCodeSecurity]
-    public static extern int CloseHandle(void* param1);
+    [SuppressUnmanagedCodeSecurity]
+    public static partial int CloseHandle(void* param1);
 
-    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.StdCall),
-     SuppressUnmanagedCodeSecurity]
-    public static extern int SetEvent(void* param1);
+    [SuppressUnmanagedCodeSecurity]
+    public static partial int SetEvent(void* param1);
 
-    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.StdCall),
+    [DllImport("kernel32.dll", SetLastError = true, CallingConvention = CallingConvention.StdCall),
      SuppressUnmanagedCodeSecurity]
     public static extern uint GetLastError();
 
-    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.StdCall),
-     SuppressUnmanagedCodeSecurity]
-    public static extern void* CreateEventW(_SECURITY_ATTRIBUTES* param1, int param2, int param3, char* param4);
+    [SuppressUnmanagedCodeSecurity]
+    public static partial void* CreateEventW(_SECURITY_ATTRIBUTES* param1, int param2, int param3, char* param4);
 
-    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.StdCall),
-     SuppressUnmanagedCodeSecurity]
-    public static extern uint WaitForSingleObject(void* param1, uint param2);
+    [SuppressUnmanagedCodeSecurity]
+    public static partial uint WaitForSingleObject(void* param1, uint param2);
 
-    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.StdCall),
-     SuppressUnmanagedCodeSecurity]
-    public static extern int ResetEvent(void* param1);
+    [SuppressUnmanagedCodeSecurity]
+    public static partial int ResetEvent(void* param1);
 
-    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig),
-     SuppressUnmanagedCodeSecurity]
-    public static extern void* AllocateRawMemory(uint param1);
+    [SuppressUnmanagedCodeSecurity]
+    public static partial void* AllocateRawMemory(uint param1);
 
-    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.StdCall),
-     SuppressUnmanagedCodeSecurity]
-    public static extern int WMCreateReader(IUnknown* param1, uint dwRights, IWMReader** ppReader);
+    [SuppressUnmanagedCodeSecurity]
+    public static partial int WMCreateReader(IUnknown* param1, uint dwRights, IWMReader** ppReader);
 
-    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.StdCall),
-     SuppressUnmanagedCodeSecurity]
-    public static extern int lstrlenW(char* param1);
+    [SuppressUnmanagedCodeSecurity]
+    public static partial int lstrlenW(char* param1);
 
-    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl),
-     SuppressUnmanagedCodeSecurity]
-    public static extern int _wmakepath_s(char* _Path, uint param2, char* _Drive, char* _Dir, char* _Filename, char* _Ext);
+    [SuppressUnmanagedCodeSecurity]
+    public static partial int _wmakepath_s(char* _Path, uint param2, char* _Drive, char* _Dir, char* _Filename, char* _Ext);
 
-    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl),
-     SuppressUnmanagedCodeSecurity]
-    public static extern int _wsplitpath_s(char* _Path, char* _Drive, uint _DriveSize, char* _Dir, uint _DirSize, char* _Filename, uint _FilenameSize, char* _Ext, uint _ExtSize);
+    [SuppressUnmanagedCodeSecurity]
+    public static partial int _wsplitpath_s(char* _Path, char* _Drive, uint _DriveSize, char* _Dir, uint _DirSize, char* _Filename, uint _FilenameSize, char* _Ext, uint _ExtSize);
 
-    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.StdCall),
-     SuppressUnmanagedCodeSecurity]
-    public static extern void CoUninitialize();
+    [SuppressUnmanagedCodeSecurity]
+    public static partial void CoUninitialize();
 
-    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.StdCall),
-     SuppressUnmanagedCodeSecurity]
-    public static extern int CoInitialize(void* _Reserved);
+    [SuppressUnmanagedCodeSecurity]
+    public static partial int CoInitialize(void* _Reserved);
 
-    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.ThisCall),
+    [DllImport("msvcp90.dll", SetLastError = true, CallingConvention = CallingConvention.ThisCall),
      SuppressUnmanagedCodeSecurity]
     public static extern std.DataTable* CopyDataTable(std.DataTable* _this, std.DataTable* param1);
 
-    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.ThisCall),
+    [DllImport("msvcp90.dll", SetLastError = true, CallingConvention = CallingConvention.ThisCall),
      SuppressUnmanagedCodeSecurity]
     public static extern std.DebugInfo* CopyDebugInfo(std.DebugInfo* _this, std.DebugInfo* param1);
 
-    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.StdCall),
+    [DllImport("kernel32.dll", SetLastError = true, CallingConvention = CallingConvention.StdCall),
      SuppressUnmanagedCodeSecurity]
     public static extern void DeleteCriticalSection(_RTL_CRITICAL_SECTION* param1);
 
-    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.StdCall),
+    [DllImport("oleaut32.dll", SetLastError = true, CallingConvention = CallingConvention.StdCall),
      SuppressUnmanagedCodeSecurity]
     public static extern uint SysStringByteLen(char* param1);
 
-    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.Cdecl),
-     SuppressUnmanagedCodeSecurity]
-    public static extern int memcpy_s(void* param1, uint param2, void* param3, uint param4);
+    [SuppressUnmanagedCodeSecurity]
+    public static partial int memcpy_s(void* param1, uint param2, void* param3, uint param4);
 
-    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.StdCall),
+    [DllImport("oleaut32.dll", SetLastError = true, CallingConvention = CallingConvention.StdCall),
      SuppressUnmanagedCodeSecurity]
     public static extern char* SysAllocStringByteLen(sbyte* param1, uint param2);
 
-    [DllImport("", EntryPoint = "", SetLastError = true, CallingConvention = CallingConvention.StdCall),
+    [DllImport("oleaut32.dll", SetLastError = true, CallingConvention = CallingConvention.StdCall),
      SuppressUnmanagedCodeSecurity]
     public static extern int VariantCopy(tagVARIANT* param1, tagVARIANT* param2);
 

@@ -130,6 +130,7 @@ internal class Task
         public void RecompressWMV2DV(string strInput, string strOutput, ArrayList tl)
         {
             m_pMediator.SetOnlyFile(true);
+            m_pMediator.SetInputTimeFormat(m_InputTimesFormat);
             m_pMediator.ProcessWMV(strInput, strOutput, tl);
         }
 
@@ -430,12 +431,12 @@ internal class Task
             m_bStopped = true;
             m_bStreamType = false;
             m_InputTimesFormat = InputTimesFormat.itfMilliseconds;
-            m_wszInput = (char*)Module1.cby(522u);
-            m_wszTempWMV = (char*)Module1.cby(522u);
-            m_wszTempAVI = (char*)Module1.cby(522u);
-            m_wszOutName = (char*)Module1.cby(522u);
-            m_wszOnlyOutName = (char*)Module1.cby(522u);
-            m_wszOutDirName = (char*)Module1.cby(522u);
+            m_wszInput = (char*)Module1.AllocateRawMemory(522u);
+            m_wszTempWMV = (char*)Module1.AllocateRawMemory(522u);
+            m_wszTempAVI = (char*)Module1.AllocateRawMemory(522u);
+            m_wszOutName = (char*)Module1.AllocateRawMemory(522u);
+            m_wszOnlyOutName = (char*)Module1.AllocateRawMemory(522u);
+            m_wszOutDirName = (char*)Module1.AllocateRawMemory(522u);
 
             FramesInfo* framesInfo = (FramesInfo*)Module1.@new(32u);
             try
@@ -605,7 +606,7 @@ internal class Task
     internal partial class MediatorDvBreaker : IDisposable
     {
         // Methods
-        public MediatorDvBreaker()
+        public unsafe MediatorDvBreaker()
         {
             Module1.CoInitialize(null);
             m_CurTask = new Task();
@@ -729,9 +730,9 @@ internal class Task
             m_bStopped = true;
             m_pFrameConverter = null;
             m_bStreamType = false;
-            m_wszInput = (char*)Module1.cby(522u);
-            m_wszOutName = (char*)Module1.cby(522u);
-            m_wszOutDirName = (char*)Module1.cby(522u);
+            m_wszInput = (char*)Module1.AllocateRawMemory(522u);
+            m_wszOutName = (char*)Module1.AllocateRawMemory(522u);
+            m_wszOutDirName = (char*)Module1.AllocateRawMemory(522u);
 
             FramesInfo* framesInfo = (FramesInfo*)Module1.@new(32u);
             try
@@ -819,7 +820,7 @@ internal class Task
             if (Module1.g_pLogger != null)
             {
                 MyLogger* logger = Module1.g_pLogger;
-                Module1.fclose(*(int*)logger);
+                Module1.fclose((_iobuf*)*(int*)logger);
                 Module1.delete(logger);
                 Module1.g_pLogger = null;
             }

@@ -18,7 +18,7 @@ internal struct DebugInfo
         [SpecialName]
         public unsafe static void AssignFrom(DebugInfo* destination, DebugInfo* source)
         {
-            Module1.cca(destination, source);
+            Module1.CopyDebugInfo(destination, source);
         }
     }
 
@@ -28,7 +28,7 @@ internal struct DataTable
         [SpecialName]
         public unsafe static void AssignFrom(DataTable* destination, DataTable* source)
         {
-            Module1.cbz(destination, source);
+            Module1.CopyDataTable(destination, source);
         }
     }
 
