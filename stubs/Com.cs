@@ -53,6 +53,11 @@ internal abstract unsafe class ComObject
         if (n == 0)
         {
             Final();
+            lock (s_objects)
+            {
+                s_objects[*(int*)Block] = null;
+            }
+            Module1.delete(Block);
         }
         return (uint)n;
     }
@@ -84,22 +89,41 @@ internal unsafe partial class Module1
     public static partial void CoTaskMemFree(void* param1) => delete(param1);
 
     // The classes the stand-ins serve, by CLSID.
-    private static readonly List<(_GUID clsid, Func<ComObject> create)> s_classes = new List<(_GUID, Func<ComObject>)>();
+    private static ComObject CreateStandIn(_GUID* clsid)
+    {
+        (_GUID clsid, Func<ComObject> create)[] classes =
+        {
+            (CLSID_FilterGraph, () => new FilterGraph()),
+            (CLSID_SampleGrabber, () => new Filter("grabber")),
+            (CLSID_NullRenderer, () => new Filter("null")),
+            (CLSID_DVVideoEnc, () => new Filter("dvenc")),
+            (CLSID_DVMux, () => new Filter("dvmux")),
+            (CLSID_AviDest, () => new Filter("avimux")),
+            (CLSID_FileWriter, () => new Filter("writer")),
+            (CLSID_AMTimeline, () => new Timeline()),
+            (CLSID_RenderEngine, () => new RenderEngine()),
+        };
+        foreach ((_GUID c, Func<ComObject> create) in classes)
+        {
+            _GUID id = c;
+            if (IsEqualGUID(clsid, &id) != 0)
+            {
+                return create();
+            }
+        }
+        return null;
+    }
 
     public static partial int CoCreateInstance(_GUID* param1, IUnknown* param2, uint param3, _GUID* param4, void** param5)
     {
         *(int*)param5 = 0;
-        foreach ((_GUID clsid, Func<ComObject> create) in s_classes)
+        ComObject obj = CreateStandIn(param1);
+        if (obj == null)
         {
-            _GUID c = clsid;
-            if (IsEqualGUID(param1, &c) != 0)
-            {
-                ComObject obj = create();
-                int hr = obj.QueryInterface(param4, param5);
-                obj.Release();
-                return hr;
-            }
+            return unchecked((int)0x80040154); // REGDB_E_CLASSNOTREG
         }
-        return unchecked((int)0x80040154);
+        int hr = obj.QueryInterface(param4, param5);
+        obj.Release();
+        return hr;
     }
 }

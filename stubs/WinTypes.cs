@@ -9,14 +9,13 @@ internal struct _GUID
     public ushort Data2;
     public ushort Data3;
     public ulong Data4;
+}
 
-    public _GUID(uint d1, ushort d2, ushort d3, ulong d4)
-    {
-        Data1 = d1;
-        Data2 = d2;
-        Data3 = d3;
-        Data4 = d4;
-    }
+[StructLayout(LayoutKind.Sequential, Size = 72)]
+internal struct _AMMediaType
+{
+    public _GUID majortype;
+    public _GUID subtype;
 }
 
 [StructLayout(LayoutKind.Sequential)]

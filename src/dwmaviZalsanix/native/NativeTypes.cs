@@ -76,8 +76,4 @@ namespace DllWmv2Avi
     internal enum MediatorWmv_newWorkMode
     {
     }
-
-    internal enum MediatorConverterWorkMode
-    {
-    }
 }
