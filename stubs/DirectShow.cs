@@ -5,6 +5,8 @@
 // thread of its own, and events go to the window set with SetNotifyWindow as its message.
 using System;
 using System.Collections.Generic;
+using System.Globalization;
+using System.Text;
 using System.Threading;
 
 internal unsafe class Pin : ComObject
@@ -100,6 +102,7 @@ internal unsafe class Filter : ComObject
     public FilterGraph Graph;
     public string FileName;
     public Ffmpeg.Media Media;
+    public Timeline Timeline;
     public void* Callback;
     public int WhichMethod;
 
@@ -354,7 +357,7 @@ internal unsafe partial class FilterGraph : ComObject
 
     public int GetDuration(long* pDuration)
     {
-        *pDuration = Math.Min(m_stop, m_duration) - m_start;
+        *pDuration = m_duration;
         return 0;
     }
 
@@ -461,6 +464,97 @@ internal unsafe partial class FilterGraph : ComObject
         sample.Release();
         return 0;
     }
+
+    // Sources -> DV Video Encoder -> [DV Mux] -> AVI Mux -> File Writer: ffmpeg encodes the sources' ranges,
+    // back to back, into DV; type 1 when a DV Mux is in the chain, else type 2.
+    private int Encode(List<Filter> chain, Filter writer)
+    {
+        List<(string file, long start, long stop)> segments = new List<(string, long, long)>();
+        Filter front = chain.Find(f => f.Kind == "render");
+        TimelineObj group = front?.Timeline.Groups.Find(g => !g.Audio);
+        if (front != null)
+        {
+            foreach (TimelineObj src in (group ?? front.Timeline.Groups[0]).Sources())
+            {
+                segments.Add((src.MediaName, src.MediaStart, src.MediaStop));
+            }
+        }
+        else
+        {
+            segments.Add((chain.Find(f => f.Kind == "source").FileName, m_start, m_stop));
+        }
+        double fps = group?.Fps ?? 25.0;
+        List<string> args = new List<string> { "-v", "error", "-y", "-nostats", "-progress", "pipe:1" };
+        StringBuilder graph = new StringBuilder();
+        StringBuilder concat = new StringBuilder();
+        long total = 0;
+        for (int i = 0; i < segments.Count; i++)
+        {
+            Ffmpeg.Media media = Ffmpeg.Probe(segments[i].file);
+            if (media == null)
+            {
+                return System.IO.File.Exists(segments[i].file) ? unchecked((int)0x80040240) : unchecked((int)0x80070002);
+            }
+            long start = Math.Max(0, segments[i].start);
+            long length = Math.Min(segments[i].stop, media.Duration) - start;
+            if (length <= 0)
+            {
+                return unchecked((int)0x80070057);
+            }
+            total += length;
+            string seconds = Ffmpeg.Seconds(length);
+            // Trimmed in the filter graph, not seeked: a decoder's first frames after a seek may not fit the graph.
+            string trim = $"start={Ffmpeg.Seconds(start)}:duration={seconds}";
+            args.AddRange(new[] { "-t", Ffmpeg.Seconds(start + length), "-i", segments[i].file });
+            graph.Append($"[{i}:v:0]trim={trim},setpts=PTS-STARTPTS,scale=720:{(fps > 25.0 ? 480 : 576)},setsar={(fps > 25.0 ? "10/11" : "16/15")},fps={fps.ToString(CultureInfo.InvariantCulture)},format=yuv420p,");
+            graph.Append($"tpad=stop=-1:stop_mode=clone,trim=duration={seconds}[v{i}];");
+            graph.Append(media.First("audio") != null ? $"[{i}:a:0]atrim={trim},asetpts=PTS-STARTPTS,aresample=48000,aformat=sample_fmts=s16:channel_layouts=stereo,apad," : "anullsrc=r=48000:cl=stereo,");
+            graph.Append($"atrim=0:{seconds}[a{i}];");
+            concat.Append($"[v{i}][a{i}]");
+        }
+        bool type1 = chain.Exists(f => f.Kind == "dvmux");
+        // The dv muxer wants each frame's audio in one piece, and one frame more of it at the end.
+        graph.Append(concat).Append($"concat=n={segments.Count}:v=1:a=1[v][a1];[a1]{(type1 ? "apad=pad_len=1920,asetnsamples=n=1920:p=0" : "anull")}[a]");
+        string output = type1 ? writer.FileName + ".dv" : writer.FileName;
+        args.AddRange(new[] { "-filter_complex", graph.ToString(), "-map", "[v]", "-map", "[a]", "-c:v", "dvvideo", "-c:a", "pcm_s16le", "-f", type1 ? "dv" : "avi", output });
+        m_duration = total;
+        int hr = RunFfmpeg(args);
+        if (hr >= 0 && type1)
+        {
+            using (System.IO.FileStream dv = System.IO.File.OpenRead(output))
+            {
+                Ffmpeg.WriteType1Avi(dv, writer.FileName);
+            }
+        }
+        if (type1)
+        {
+            System.IO.File.Delete(output);
+        }
+        return hr;
+    }
+
+    // Runs ffmpeg, its reported time as the graph's position; Stop ends it.
+    private int RunFfmpeg(List<string> args)
+    {
+        using System.Diagnostics.Process p = Ffmpeg.Start("ffmpeg", args);
+        string line;
+        while ((line = p.StandardOutput.ReadLine()) != null)
+        {
+            if (m_abort)
+            {
+                p.Kill();
+                break;
+            }
+            if (line.StartsWith("out_time_us=") && long.TryParse(line.Substring(12), out long us))
+            {
+                m_position = us * 10;
+            }
+        }
+        p.WaitForExit();
+        return m_abort ? unchecked((int)0x80004004) : p.ExitCode == 0 ? 0 : unchecked((int)0x80004005);
+    }
+
+    private int PassThrough(Filter source, Filter grabber, Filter writer) => throw new NotImplementedException();
 
     protected override void Final()
     {

@@ -72,8 +72,4 @@ namespace DllWmv2Avi
     internal struct TFragment_ms
     {
     }
-
-    internal enum MediatorWmv_newWorkMode
-    {
-    }
 }
