@@ -554,7 +554,57 @@ internal unsafe partial class FilterGraph : ComObject
         return m_abort ? unchecked((int)0x80004004) : p.ExitCode == 0 ? 0 : unchecked((int)0x80004005);
     }
 
-    private int PassThrough(Filter source, Filter grabber, Filter writer) => throw new NotImplementedException();
+    // DV AVI source -> Sample Grabber -> AVI Mux -> File Writer: each DIF frame in order goes to the grabber's
+    // SampleCB, and what the callback leaves there is written, in the source's AVI type.
+    private int PassThrough(Filter source, Filter grabber, Filter writer)
+    {
+        string frames = writer.FileName + ".dv";
+        m_duration = source.Media.Duration;
+        using (System.Diagnostics.Process p = Ffmpeg.Start("ffmpeg", new[] { "-v", "error", "-i", source.FileName, "-map", "0:v:0", "-c", "copy", "-f", "rawvideo", "pipe:1" }))
+        using (System.IO.FileStream output = System.IO.File.Create(frames))
+        {
+            System.IO.Stream input = p.StandardOutput.BaseStream;
+            byte* buffer = (byte*)Module1.@new(144000u);
+            byte[] frame = new byte[144000];
+            for (long n = 0; !m_abort && input.ReadAtLeast(frame.AsSpan(0, 80), 80, false) == 80; n++)
+            {
+                int size = Ffmpeg.DvFrameSize(frame);
+                if (input.ReadAtLeast(frame.AsSpan(80, size - 80), size - 80, false) != size - 80)
+                {
+                    break;
+                }
+                long time = size == 144000 ? n * 400000L : n * 10010000L / 30L;
+                m_position = time;
+                frame.AsSpan(0, size).CopyTo(new Span<byte>(buffer, size));
+                MediaSample sample = new MediaSample(buffer, size);
+                ((delegate*<void*, double, IMediaSample*, int>)Slot(grabber.Callback, 3))(grabber.Callback, time / 1e7, (IMediaSample*)sample.Block);
+                sample.Release();
+                output.Write(new ReadOnlySpan<byte>(buffer, size));
+            }
+            Module1.delete(buffer);
+            if (m_abort)
+            {
+                p.Kill();
+            }
+            p.WaitForExit();
+            if (p.ExitCode != 0 && !m_abort)
+            {
+                return unchecked((int)0x80004005);
+            }
+        }
+        int hr = 0;
+        if (!m_abort && source.Pins[0].MediaType == "interleaved")
+        {
+            using System.IO.FileStream dv = System.IO.File.OpenRead(frames);
+            Ffmpeg.WriteType1Avi(dv, writer.FileName);
+        }
+        else if (!m_abort)
+        {
+            hr = RunFfmpeg(new List<string> { "-v", "error", "-y", "-nostats", "-f", "dv", "-i", frames, "-i", source.FileName, "-map", "0:v:0", "-map", "1:a?", "-c", "copy", "-f", "avi", writer.FileName });
+        }
+        System.IO.File.Delete(frames);
+        return m_abort ? unchecked((int)0x80004004) : hr;
+    }
 
     protected override void Final()
     {
