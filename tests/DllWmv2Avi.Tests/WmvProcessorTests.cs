@@ -70,6 +70,20 @@ public class WmvProcessorTests
         processor.Dispose();
     }
 
+    [Fact]
+    public void EmptyListIsTheWholeInputAndOtherDvTypesAreIgnored()
+    {
+        using Media media = new Media();
+        string input = media.Make("in.wmv", 2);
+        (WmvProcessor processor, Callback cb) = Processor(3);
+        processor.ProcessWMV(input, media.Path("out.avi"), new ArrayList());
+        Assert.True(cb.Wait());
+        Assert.Null(cb.Error);
+        Assert.True(Duration(media.Path("out_1.avi")) >= 2.0);
+        Assert.True(IsType1(media.Path("out_1.avi")));
+        processor.Dispose();
+    }
+
     [Theory]
     [InlineData("in.wmv")]
     [InlineData("in.mpg")]

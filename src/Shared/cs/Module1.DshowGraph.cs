@@ -109,10 +109,9 @@ internal unsafe partial class Module1
         return SetGraphErrorText(thisPtr, hr, "Cannot run the graph");
     }
 
-    // Drains the graph's events: EC_COMPLETE ends the graph, EC_USERABORT and EC_ERRORABORT fail it.
-    internal static void HandleGraphEvents(DshowGraph* thisPtr)
+    // Drains a graph's events: EC_COMPLETE makes the status 0, EC_USERABORT and EC_ERRORABORT a failing HRESULT.
+    internal static int DrainGraphEvents(IMediaEventEx* events, int status)
     {
-        IMediaEventEx* events = (IMediaEventEx*)*(int*)((byte*)thisPtr + 2028);
         int code;
         int param1;
         int param2;
@@ -121,15 +120,24 @@ internal unsafe partial class Module1
             events->FreeEventParams(code, param1, param2);
             if (code == 1)
             {
-                *(int*)((byte*)thisPtr + 8) = 0;
+                status = 0;
             }
             else if (code == 2 || code == 3)
             {
-                int hr = param1 < 0 ? param1 : -2147467259;
-                SetGraphErrorText(thisPtr, hr, $"The graph stopped with an error (0x{hr:X8})");
-                *(int*)((byte*)thisPtr + 8) = hr;
+                status = param1 < 0 ? param1 : -2147467259;
             }
         }
+        return status;
+    }
+
+    internal static void HandleGraphEvents(DshowGraph* thisPtr)
+    {
+        int status = DrainGraphEvents((IMediaEventEx*)*(int*)((byte*)thisPtr + 2028), *(int*)((byte*)thisPtr + 8));
+        if (status < 0 && status != *(int*)((byte*)thisPtr + 8))
+        {
+            SetGraphErrorText(thisPtr, status, $"The graph stopped with an error (0x{status:X8})");
+        }
+        *(int*)((byte*)thisPtr + 8) = status;
     }
 
     internal static int GetGraphStatus(DshowGraph* thisPtr)

@@ -209,22 +209,7 @@ internal unsafe partial class Module1
     // Drains the graph's events into the status at +20.
     internal static void PollMpegGraph(CCustomMPEGraph* thisPtr)
     {
-        IMediaEventEx* events = (IMediaEventEx*)*(int*)((byte*)thisPtr + 12);
-        int code;
-        int param1;
-        int param2;
-        while (events != null && events->GetEvent(&code, &param1, &param2, 0) >= 0)
-        {
-            events->FreeEventParams(code, param1, param2);
-            if (code == 1)
-            {
-                *(int*)((byte*)thisPtr + 20) = 0;
-            }
-            else if (code == 2 || code == 3)
-            {
-                *(int*)((byte*)thisPtr + 20) = param1 < 0 ? param1 : -2147467259;
-            }
-        }
+        *(int*)((byte*)thisPtr + 20) = DrainGraphEvents((IMediaEventEx*)*(int*)((byte*)thisPtr + 12), *(int*)((byte*)thisPtr + 20));
     }
 
     internal static int GetMpegProgress(CCustomMPEGraph* thisPtr)
