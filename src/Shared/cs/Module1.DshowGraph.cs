@@ -100,6 +100,7 @@ internal unsafe partial class Module1
             && (hr = QueryInterfaceSlot(graph, IID_IMediaControl, p + 12)) >= 0)
         {
             *(int*)(p + 8) = 1;
+            EmptyGraphHookA(thisPtr);
             hr = ((IMediaControl*)*(int*)(p + 12))->Run();
         }
         if (hr < 0)
@@ -163,6 +164,7 @@ internal unsafe partial class Module1
         if (*(int*)(p + 12) != 0)
         {
             ((IMediaControl*)*(int*)(p + 12))->Stop();
+            EmptyGraphHookB(thisPtr);
         }
         ReleaseInterface(p + 2044);
         ReleaseInterface(p + 2028);

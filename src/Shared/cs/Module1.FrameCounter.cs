@@ -99,6 +99,10 @@ internal unsafe partial class Module1
         {
             LogEvent(&log, text);
         }
+        if (g_pLogger != null)
+        {
+            RemoveLoggerClient(g_pLogger);
+        }
     }
 
     // A name ending .mpg or .mpeg is an MPEG program stream; anything else is read as WMV/ASF.

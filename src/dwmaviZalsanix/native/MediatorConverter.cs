@@ -35,10 +35,11 @@ namespace DllWmv2Avi
                 frag[1] = fr.Stop;
             }
             m_TaskCount = tlIn.Count;
-            if (Module1.g_pLogger == null)
+            if (Module1.g_pLogger != null)
             {
-                Module1.g_pLogger = Module1.OpenLogger(m_wszOutName);
+                Module1.DeleteLogger(Module1.g_pLogger, 1u);
             }
+            Module1.g_pLogger = Module1.OpenLogger(m_wszOutName);
             strLastErr = null;
             m_CurTask.Type = TaskType.ttNextParseWmv;
             m_CurTask.Num = 0;
