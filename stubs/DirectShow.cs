@@ -163,6 +163,14 @@ internal unsafe class Filter : ComObject
 
     public int SetMode(uint dwFlags) => 0;
 
+    protected override void Final()
+    {
+        foreach (Pin pin in Pins)
+        {
+            pin.Release();
+        }
+    }
+
     // The filters upstream of this one, nearest first.
     public List<Filter> Upstream()
     {
