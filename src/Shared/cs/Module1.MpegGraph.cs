@@ -280,6 +280,18 @@ internal unsafe partial class Module1
         return 0;
     }
 
+    // Appends to pMs each fragment of pFrames with its frame numbers turned into ms through the frame table.
+    internal static void FramesToMs(FramesInfo* pFramesInfo, std.TrimFragmentList* pFrames, std.TrimFragmentListDouble* pMs)
+    {
+        for (uint i = 0; i < GetVectorCount(pFrames); i++)
+        {
+            long* frag = (long*)TrimFragmentAt(pFrames, i);
+            double* ms = (double*)VectorPushBack(pMs, 16u);
+            ms[0] = FrameToMs(pFramesInfo, frag[0]);
+            ms[1] = FrameToMs(pFramesInfo, frag[1]);
+        }
+    }
+
     internal static void StopFrameParse(WmvFrameCounterWrapper* pCounter, CCustomMPEGraph* pGraph)
     {
         if (pCounter != null)

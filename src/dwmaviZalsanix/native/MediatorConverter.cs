@@ -35,10 +35,7 @@ namespace DllWmv2Avi
                 frag[1] = fr.Stop;
             }
             m_TaskCount = tlIn.Count;
-            if (Module1.g_pLogger != null)
-            {
-                Module1.DeleteLogger(Module1.g_pLogger, 1u);
-            }
+            CloseLog();
             Module1.g_pLogger = Module1.OpenLogger(m_wszOutName);
             strLastErr = null;
             m_CurTask.Type = TaskType.ttNextParseWmv;
@@ -115,12 +112,11 @@ namespace DllWmv2Avi
                         }
                         break;
                     case TaskType.ttIntermediate:
+                        Module1.FramesToMs(m_pFramesInfo, m_pTrimList, m_pTrimList_ms);
                         for (uint i = 0; i < Module1.GetVectorCount(m_pTrimList); i++)
                         {
                             long* frag = (long*)Module1.TrimFragmentAt(m_pTrimList, i);
-                            double* ms = (double*)Module1.VectorPushBack(m_pTrimList_ms, 16u);
-                            ms[0] = Module1.FrameToMs(m_pFramesInfo, frag[0]);
-                            ms[1] = Module1.FrameToMs(m_pFramesInfo, frag[1]);
+                            double* ms = (double*)Module1.TrimFragmentMsAt(m_pTrimList_ms, i);
                             m_tlOut.Add(new CTrimFrag { Start = ms[0], Stop = ms[1] });
                             Module1.Log($"Frames {frag[0]}-{frag[1]} -> {ms[0]}-{ms[1]} ms");
                         }
@@ -148,23 +144,24 @@ namespace DllWmv2Avi
             m_WorkMode = MediatorConverterWorkMode.cwmIdle;
             StopAll(true);
             m_CurTask.Type = TaskType.ttDone;
+            CloseLog();
+            m_pCB?.OnError(strLastErr);
+        }
+
+        private static unsafe void CloseLog()
+        {
             if (Module1.g_pLogger != null)
             {
                 Module1.DeleteLogger(Module1.g_pLogger, 1u);
                 Module1.g_pLogger = null;
             }
-            m_pCB?.OnError(strLastErr);
         }
 
         private unsafe void xdispose()
         {
             Cancel();
             m_Timer.Dispose();
-            if (Module1.g_pLogger != null)
-            {
-                Module1.DeleteLogger(Module1.g_pLogger, 1u);
-                Module1.g_pLogger = null;
-            }
+            CloseLog();
             Module1.DestroyFrameInfoList((std.FrameInfoList*)m_pFramesInfo);
             Module1.delete(m_pFramesInfo);
             Module1.DeleteTrimFragmentList(m_pTrimList, 1u);

@@ -128,13 +128,7 @@ namespace DllWmv2Avi
                             SetProgress(progress);
                             if (hr == 0)
                             {
-                                for (uint i = 0; i < Module1.GetVectorCount(m_pTrimList); i++)
-                                {
-                                    long* frag = (long*)Module1.TrimFragmentAt(m_pTrimList, i);
-                                    double* ms = (double*)Module1.VectorPushBack(m_pTrimListDbl, 16u);
-                                    ms[0] = Module1.FrameToMs(m_pFramesInfo, frag[0]);
-                                    ms[1] = Module1.FrameToMs(m_pFramesInfo, frag[1]);
-                                }
+                                Module1.FramesToMs(m_pFramesInfo, m_pTrimList, m_pTrimListDbl);
                                 m_dblLen_ms = Module1.FrameToMs(m_pFramesInfo, long.MaxValue);
                                 StopAll(false);
                                 m_CurTask.Type = TaskType.ttIntermediate;
