@@ -62,6 +62,9 @@ internal abstract unsafe class ComObject
         return (uint)n;
     }
 
+    // Method n of the vtable behind an interface pointer that the library hands in (a callback).
+    protected static nint Slot(void* itf, int n) => ((nint*)(nint)(*(int*)itf))[n];
+
     protected static bool Is(_GUID* riid, _GUID iid) => Module1.IsEqualGUID(riid, &iid) != 0;
 
     protected virtual void Final()

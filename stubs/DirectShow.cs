@@ -45,53 +45,29 @@ internal unsafe class Pin : ComObject
     }
 }
 
-internal unsafe class EnumPins : ComObject
+// IEnumPins and IEnumFilters: the objects of a list, each handed out with a reference.
+internal unsafe class Enumerator<T> : ComObject where T : ComObject
 {
-    private readonly List<Pin> m_pins;
+    private readonly List<T> m_items;
     private int m_next;
 
-    public EnumPins(List<Pin> pins) => m_pins = new List<Pin>(pins);
+    public Enumerator(List<T> items) => m_items = new List<T>(items);
 
     protected override bool Has(_GUID* riid) => false;
 
-    public int Next(uint cPins, IPin** ppPins, uint* pcFetched)
+    public int Next(uint cItems, void* ppItems, uint* pcFetched)
     {
         uint n = 0;
-        for (; n < cPins && m_next < m_pins.Count; n++, m_next++)
+        for (; n < cItems && m_next < m_items.Count; n++, m_next++)
         {
-            m_pins[m_next].AddRef();
-            ((int*)ppPins)[n] = (int)m_pins[m_next].Block;
+            m_items[m_next].AddRef();
+            ((int*)ppItems)[n] = (int)m_items[m_next].Block;
         }
         if (pcFetched != null)
         {
             *pcFetched = n;
         }
-        return n == cPins ? 0 : 1;
-    }
-}
-
-internal unsafe class EnumFilters : ComObject
-{
-    private readonly List<Filter> m_filters;
-    private int m_next;
-
-    public EnumFilters(List<Filter> filters) => m_filters = new List<Filter>(filters);
-
-    protected override bool Has(_GUID* riid) => false;
-
-    public int Next(uint cFilters, IBaseFilter** ppFilter, uint* pcFetched)
-    {
-        uint n = 0;
-        for (; n < cFilters && m_next < m_filters.Count; n++, m_next++)
-        {
-            m_filters[m_next].AddRef();
-            ((int*)ppFilter)[n] = (int)m_filters[m_next].Block;
-        }
-        if (pcFetched != null)
-        {
-            *pcFetched = n;
-        }
-        return n == cFilters ? 0 : 1;
+        return n == cItems ? 0 : 1;
     }
 }
 
@@ -144,7 +120,7 @@ internal unsafe class Filter : ComObject
 
     public int EnumPins(IEnumPins** ppEnum)
     {
-        *(int*)ppEnum = (int)new EnumPins(Pins).Block;
+        *(int*)ppEnum = (int)new Enumerator<Pin>(Pins).Block;
         return 0;
     }
 
@@ -229,8 +205,6 @@ internal unsafe partial class FilterGraph : ComObject
         || Is(riid, Module1.IID_IMediaEventEx) || Is(riid, Module1.IID_IMediaSeeking) || Is(riid, Module1.IID_IMediaFilter)
         || Is(riid, Module1.IID_IObjectWithSite);
 
-    internal static nint Slot(void* itf, int n) => ((nint*)(nint)(*(int*)itf))[n];
-
     public void Add(Filter filter)
     {
         filter.AddRef();
@@ -283,7 +257,7 @@ internal unsafe partial class FilterGraph : ComObject
 
     public int EnumFilters(IEnumFilters** ppEnum)
     {
-        *(int*)ppEnum = (int)new EnumFilters(m_filters).Block;
+        *(int*)ppEnum = (int)new Enumerator<Filter>(m_filters).Block;
         return 0;
     }
 
@@ -477,19 +451,20 @@ internal unsafe partial class FilterGraph : ComObject
     // back to back, into DV; type 1 when a DV Mux is in the chain, else type 2.
     private int Encode(List<Filter> chain, Filter writer)
     {
-        List<(string file, long start, long stop)> segments = new List<(string, long, long)>();
+        List<(string file, long start, long stop, Ffmpeg.Media media)> segments = new List<(string, long, long, Ffmpeg.Media)>();
         Filter front = chain.Find(f => f.Kind == "render");
         TimelineObj group = front?.Timeline.Groups.Find(g => !g.Audio);
         if (front != null)
         {
             foreach (TimelineObj src in (group ?? front.Timeline.Groups[0]).Sources())
             {
-                segments.Add((src.MediaName, src.MediaStart, src.MediaStop));
+                segments.Add((src.MediaName, src.MediaStart, src.MediaStop, Ffmpeg.Probe(src.MediaName)));
             }
         }
         else
         {
-            segments.Add((chain.Find(f => f.Kind == "source").FileName, m_start, m_stop));
+            Filter source = chain.Find(f => f.Kind == "source");
+            segments.Add((source.FileName, m_start, m_stop, source.Media));
         }
         double fps = group?.Fps ?? 25.0;
         List<string> args = new List<string> { "-v", "error", "-y", "-nostats", "-progress", "pipe:1" };
@@ -498,7 +473,7 @@ internal unsafe partial class FilterGraph : ComObject
         long total = 0;
         for (int i = 0; i < segments.Count; i++)
         {
-            Ffmpeg.Media media = Ffmpeg.Probe(segments[i].file);
+            Ffmpeg.Media media = segments[i].media;
             if (media == null)
             {
                 return System.IO.File.Exists(segments[i].file) ? unchecked((int)0x80040240) : unchecked((int)0x80070002);

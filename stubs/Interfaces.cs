@@ -56,12 +56,12 @@ internal unsafe struct IBaseFilter
 
 internal unsafe struct IEnumPins
 {
-    public int Next(uint cPins, IPin** ppPins, uint* pcFetched) => ComObject.Of<EnumPins, IEnumPins>(ref this).Next(cPins, ppPins, pcFetched);
+    public int Next(uint cPins, IPin** ppPins, uint* pcFetched) => ComObject.Of<Enumerator<Pin>, IEnumPins>(ref this).Next(cPins, ppPins, pcFetched);
 }
 
 internal unsafe struct IEnumFilters
 {
-    public int Next(uint cFilters, IBaseFilter** ppFilter, uint* pcFetched) => ComObject.Of<EnumFilters, IEnumFilters>(ref this).Next(cFilters, ppFilter, pcFetched);
+    public int Next(uint cFilters, IBaseFilter** ppFilter, uint* pcFetched) => ComObject.Of<Enumerator<Filter>, IEnumFilters>(ref this).Next(cFilters, ppFilter, pcFetched);
 }
 
 internal unsafe struct IPin

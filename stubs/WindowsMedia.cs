@@ -26,8 +26,6 @@ internal unsafe class WMReader : ComObject
     protected override bool Has(_GUID* riid) => Is(riid, Module1.IID_IWMReader) || Is(riid, Module1.IID_IWMReaderAdvanced)
         || Is(riid, Module1.IID_IWMProfile) || Is(riid, Module1.IID_IWMHeaderInfo);
 
-    private static nint Slot(void* itf, int n) => ((nint*)(nint)(*(int*)itf))[n];
-
     private void OnStatus(int status, int hr) =>
         ((delegate*<void*, int, int, int, byte*, void*, int>)Slot(m_callback, 3))(m_callback, status, hr, 0, null, m_context);
 
