@@ -194,6 +194,9 @@ internal unsafe partial class Module1
     {
         DateTime t = new DateTime(param1->tm_year + 1900, 1, 1, 0, 0, 0, DateTimeKind.Local).AddMonths(param1->tm_mon)
             .AddDays(param1->tm_mday - 1).AddHours(param1->tm_hour).AddMinutes(param1->tm_min).AddSeconds(param1->tm_sec);
-        return new DateTimeOffset(t).ToUnixTimeSeconds();
+        // tm_isdst > 0: daylight saving time is in effect, 0: standard time, < 0: as the time zone has it then.
+        TimeSpan offset = param1->tm_isdst < 0 ? TimeZoneInfo.Local.GetUtcOffset(t)
+            : TimeZoneInfo.Local.BaseUtcOffset + TimeSpan.FromHours(param1->tm_isdst > 0 ? 1 : 0);
+        return new DateTimeOffset(DateTime.SpecifyKind(t, DateTimeKind.Unspecified), offset).ToUnixTimeSeconds();
     }
 }

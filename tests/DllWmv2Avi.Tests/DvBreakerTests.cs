@@ -60,6 +60,9 @@ public class DvBreakerTests
         Assert.True(recompressed.Wait());
         processor.Dispose();
 
+        // A start time in summer, in a zone that keeps daylight saving time: the recording time is that local time.
+        Environment.SetEnvironmentVariable("TZ", "Europe/Berlin");
+        TimeZoneInfo.ClearCachedData();
         (DvBreaker breaker, Callback cb) = Breaker();
         breaker.ProcessDV(media.Path("dv.avi"), media.Path("out.avi"), tl, new DateTime(2024, 5, 1, 10, 0, 0));
         Assert.True(cb.Wait());

@@ -314,6 +314,9 @@ internal unsafe partial class Module1
         }
         *(p + 48) = 0;
         *(int*)(p + 40) = 0;
+        *(long*)(p + 56) = 0L;
+        *(int*)(p + 72) = 0;
+        ResetEvent((void*)*(int*)(p + 36));
         ClearSampleInfoList((std.SampleInfoList*)(p + 92));
         int hr = reader->Open(pwszInputFile, (IWMReaderCallback*)thisPtr, null);
         if (hr < 0)

@@ -402,13 +402,13 @@ internal unsafe partial class Module1
 
     internal static void ResetExitPending() => ExitPending = false;
 
-    internal static void ResetPrimaryProgressState() => TertiaryProgressState = Progress.State.NotStarted;
+    internal static void ResetPrimaryProgressState() => PrimaryProgressState = Progress.State.NotStarted;
 
     internal static void ResetSecondaryProgressState() => SecondaryProgressState = Progress.State.NotStarted;
 
     internal static void ResetQuaternaryProgressState() => QuaternaryProgressState = Progress.State.NotStarted;
 
-    internal static void ResetTertiaryProgressState() => PrimaryProgressState = Progress.State.NotStarted;
+    internal static void ResetTertiaryProgressState() => TertiaryProgressState = Progress.State.NotStarted;
 
     internal static void ReportAppDomainInitFailure(LanguageSupport* thisPtr)
     {

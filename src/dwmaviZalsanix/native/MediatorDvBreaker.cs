@@ -21,6 +21,7 @@ namespace DllWmv2Avi
             t.tm_hour = start.Hour;
             t.tm_min = start.Minute;
             t.tm_sec = start.Second;
+            t.tm_isdst = -1;
             long llStart = Module1._mktime64(&t) * 10000000L + start.Millisecond * 10000L;
             lock (m_Timer)
             {
