@@ -10,10 +10,12 @@ internal class Program
     private class PrintingCallback : ICallback
     {
         public readonly ManualResetEvent Ended = new ManualResetEvent(false);
+        public bool Failed;
 
         public void OnError(string strErr)
         {
             Console.WriteLine("OnError: " + strErr);
+            Failed = true;
             Ended.Set();
         }
 
@@ -26,7 +28,7 @@ internal class Program
 
     private static int Main(string[] args)
     {
-        if (args.Length < 3)
+        if (args.Length < 3 || (args[0] == "breaks" && args.Length < 4))
         {
             Console.WriteLine("usage:");
             Console.WriteLine("  trim       INPUT OUTPUT.avi [START-STOP ...] [--frames] [--dv2]   one DV AVI per fragment (OUTPUT_1.avi, ...)");
@@ -130,6 +132,6 @@ internal class Program
             Console.WriteLine($"{fr.Start.ToString(CultureInfo.InvariantCulture)}-{fr.Stop.ToString(CultureInfo.InvariantCulture)}");
         }
         job.Dispose();
-        return 0;
+        return cancelled || cb.Failed ? 1 : 0;
     }
 }
