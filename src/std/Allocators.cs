@@ -4,10 +4,10 @@ using Microsoft.VisualC;
 namespace std
 {
     [DebugInfoInPDB, MiscellaneousBits(64), NativeCppClass]
-internal struct BitVector
+internal struct FrameInfoAllocator
     {
         [SpecialName]
-        public unsafe static void AssignFrom(BitVector* destination, BitVector* source)
+        public unsafe static void AssignFrom(FrameInfoAllocator* destination, FrameInfoAllocator* source)
         {
         }
     }
@@ -33,46 +33,46 @@ internal struct DataTable
     }
 
     [NativeCppClass, MiscellaneousBits(64), DebugInfoInPDB]
-internal struct FileFrame
+internal struct TimestampAllocator
     {
         [SpecialName]
-        public unsafe static void AssignFrom(FileFrame* destination, FileFrame* source)
+        public unsafe static void AssignFrom(TimestampAllocator* destination, TimestampAllocator* source)
         {
         }
     }
 
     [MiscellaneousBits(64), DebugInfoInPDB, NativeCppClass]
-internal struct HashHolder
+internal struct WideStringAllocator
     {
         [SpecialName]
-        public unsafe static void AssignFrom(HashHolder* destination, HashHolder* source)
+        public unsafe static void AssignFrom(WideStringAllocator* destination, WideStringAllocator* source)
         {
         }
     }
 
     [MiscellaneousBits(64), NativeCppClass, DebugInfoInPDB]
-internal struct IndexBuffer
+internal struct SampleInfoAllocator
     {
         [SpecialName]
-        public unsafe static void AssignFrom(IndexBuffer* destination, IndexBuffer* source)
+        public unsafe static void AssignFrom(SampleInfoAllocator* destination, SampleInfoAllocator* source)
         {
         }
     }
 
     [NativeCppClass, MiscellaneousBits(64), DebugInfoInPDB]
-internal struct InputQueue
+internal struct TrimFragmentAllocator
     {
         [SpecialName]
-        public unsafe static void AssignFrom(InputQueue* destination, InputQueue* source)
+        public unsafe static void AssignFrom(TrimFragmentAllocator* destination, TrimFragmentAllocator* source)
         {
         }
     }
 
     [DebugInfoInPDB, MiscellaneousBits(64), NativeCppClass]
-internal struct IteratorBase
+internal struct TrimFragmentMsAllocator
     {
         [SpecialName]
-        public unsafe static void AssignFrom(IteratorBase* destination, IteratorBase* source)
+        public unsafe static void AssignFrom(TrimFragmentMsAllocator* destination, TrimFragmentMsAllocator* source)
         {
         }
     }

@@ -3,32 +3,32 @@ using System;
 // The std::vector allocators and length checks that the vector helpers above call.
 internal unsafe partial class Module1
 {
-    internal static DllWmv2Avi.FramesInfo.Info* AllocateFrameInfos(std.BitVector* thisPtr, uint _Count)
+    internal static DllWmv2Avi.FramesInfo.Info* AllocateFrameInfos(std.FrameInfoAllocator* thisPtr, uint _Count)
     {
         return (DllWmv2Avi.FramesInfo.Info*)@new(_Count * 16u);
     }
 
-    internal static TSampleInfo* AllocateSampleInfos(std.IndexBuffer* thisPtr, uint _Count)
+    internal static TSampleInfo* AllocateSampleInfos(std.SampleInfoAllocator* thisPtr, uint _Count)
     {
         return (TSampleInfo*)@new(_Count * 16u);
     }
 
-    internal static long* AllocateTimestamps(std.FileFrame* thisPtr, uint _Count)
+    internal static long* AllocateTimestamps(std.TimestampAllocator* thisPtr, uint _Count)
     {
         return (long*)@new(_Count * 8u);
     }
 
-    internal static DllWmv2Avi.TFragment* AllocateTrimFragments(std.InputQueue* thisPtr, uint _Count)
+    internal static DllWmv2Avi.TFragment* AllocateTrimFragments(std.TrimFragmentAllocator* thisPtr, uint _Count)
     {
         return (DllWmv2Avi.TFragment*)@new(_Count * 16u);
     }
 
-    internal static DllWmv2Avi.TFragment_ms* AllocateTrimFragmentsMs(std.IteratorBase* thisPtr, uint _Count)
+    internal static DllWmv2Avi.TFragment_ms* AllocateTrimFragmentsMs(std.TrimFragmentMsAllocator* thisPtr, uint _Count)
     {
         return (DllWmv2Avi.TFragment_ms*)@new(_Count * 16u);
     }
 
-    internal static std.WideString* AllocateWideStrings(std.HashHolder* thisPtr, uint _Count)
+    internal static std.WideString* AllocateWideStrings(std.WideStringAllocator* thisPtr, uint _Count)
     {
         return (std.WideString*)@new(_Count * 28u);
     }

@@ -772,7 +772,7 @@ internal unsafe partial class Module1
     }
 
     [SpecialName]
-    internal static std.BitVector* CopyFrameInfoAllocator(std.BitVector* thisPtr, std.BitVector* param1)
+    internal static std.FrameInfoAllocator* CopyFrameInfoAllocator(std.FrameInfoAllocator* thisPtr, std.FrameInfoAllocator* param1)
     {
         return thisPtr;
     }
@@ -823,7 +823,7 @@ internal unsafe partial class Module1
     {
     }
 
-    internal static void DeallocateFrameInfos(std.BitVector* thisPtr, DllWmv2Avi.FramesInfo.Info* _Ptr, uint __unnamed001)
+    internal static void DeallocateFrameInfos(std.FrameInfoAllocator* thisPtr, DllWmv2Avi.FramesInfo.Info* _Ptr, uint __unnamed001)
     {
         delete((void*)_Ptr);
     }
@@ -885,7 +885,7 @@ internal unsafe partial class Module1
         return result;
     }
 
-    internal static uint FrameInfoAllocatorMaxSize(std.BitVector* thisPtr)
+    internal static uint FrameInfoAllocatorMaxSize(std.FrameInfoAllocator* thisPtr)
     {
         return 268435455u;
     }
@@ -947,7 +947,7 @@ internal unsafe partial class Module1
         return thisPtr;
     }
 
-    internal static void DestroyFrameInfos(DllWmv2Avi.FramesInfo.Info* _First, DllWmv2Avi.FramesInfo.Info* _Last, std.BitVector* _Al)
+    internal static void DestroyFrameInfos(DllWmv2Avi.FramesInfo.Info* _First, DllWmv2Avi.FramesInfo.Info* _Last, std.FrameInfoAllocator* _Al)
     {
     }
 
@@ -967,7 +967,7 @@ internal unsafe partial class Module1
         return _Nonscalar_ptr_iterator_tag;
     }
 
-    internal static void DestroyFrameInfos(DllWmv2Avi.FramesInfo.Info* _First, DllWmv2Avi.FramesInfo.Info* _Last, std.BitVector* _Al, std._Nonscalar_ptr_iterator_tag param3)
+    internal static void DestroyFrameInfos(DllWmv2Avi.FramesInfo.Info* _First, DllWmv2Avi.FramesInfo.Info* _Last, std.FrameInfoAllocator* _Al, std._Nonscalar_ptr_iterator_tag param3)
     {
     }
 
@@ -977,7 +977,7 @@ internal unsafe partial class Module1
         return _Undefined_move_tag;
     }
 
-    internal static void DestroyFrameInfo(std.BitVector* thisPtr, DllWmv2Avi.FramesInfo.Info* _Ptr)
+    internal static void DestroyFrameInfo(std.FrameInfoAllocator* thisPtr, DllWmv2Avi.FramesInfo.Info* _Ptr)
     {
     }
 
@@ -1309,7 +1309,7 @@ internal unsafe partial class Module1
     }
 
     [SpecialName]
-    internal static std.FileFrame* CopyTimestampAllocator(std.FileFrame* thisPtr, std.FileFrame* param1)
+    internal static std.TimestampAllocator* CopyTimestampAllocator(std.TimestampAllocator* thisPtr, std.TimestampAllocator* param1)
     {
         return thisPtr;
     }
@@ -1323,7 +1323,7 @@ internal unsafe partial class Module1
     {
     }
 
-    internal static void DeallocateTimestamps(std.FileFrame* thisPtr, long* _Ptr, uint __unnamed001)
+    internal static void DeallocateTimestamps(std.TimestampAllocator* thisPtr, long* _Ptr, uint __unnamed001)
     {
         delete((void*)_Ptr);
     }
@@ -1361,7 +1361,7 @@ internal unsafe partial class Module1
         return *(int*)((byte*)thisPtr + 4) != *(int*)((byte*)_Right + 4);
     }
 
-    internal static uint TimestampAllocatorMaxSize(std.FileFrame* thisPtr)
+    internal static uint TimestampAllocatorMaxSize(std.TimestampAllocator* thisPtr)
     {
         return 536870911u;
     }
@@ -1417,7 +1417,7 @@ internal unsafe partial class Module1
         return (long*)result;
     }
 
-    internal static void FillTimestampsUninitialized(long* _First, uint _Count, long* _Val, std.FileFrame* _Al)
+    internal static void FillTimestampsUninitialized(long* _First, uint _Count, long* _Val, std.TimestampAllocator* _Al)
     {
         uint num = _Count;
         long* ptr2 = _First;
@@ -1433,7 +1433,7 @@ internal unsafe partial class Module1
         }
     }
 
-    internal static void DestroyTimestamps(long* _First, long* _Last, std.FileFrame* _Al)
+    internal static void DestroyTimestamps(long* _First, long* _Last, std.TimestampAllocator* _Al)
     {
     }
 
@@ -1503,7 +1503,7 @@ internal unsafe partial class Module1
         return (long*)result;
     }
 
-    internal static void FillTimestampsChecked(long* _First, uint _Count, long* _Val, std.FileFrame* param3, std._Scalar_ptr_iterator_tag param4, std._Range_checked_iterator_tag param5)
+    internal static void FillTimestampsChecked(long* _First, uint _Count, long* _Val, std.TimestampAllocator* param3, std._Scalar_ptr_iterator_tag param4, std._Range_checked_iterator_tag param5)
     {
         uint num = _Count;
         long* ptr2 = _First;
@@ -1519,11 +1519,11 @@ internal unsafe partial class Module1
         }
     }
 
-    internal static void DestroyTimestamps(long* _First, long* _Last, std.FileFrame* _Al, std._Scalar_ptr_iterator_tag param3)
+    internal static void DestroyTimestamps(long* _First, long* _Last, std.TimestampAllocator* _Al, std._Scalar_ptr_iterator_tag param3)
     {
     }
 
-    internal static long* UninitializedCopyTimestamps(long* _First, long* _Last, long* _Dest, std.FileFrame* _Al)
+    internal static long* UninitializedCopyTimestamps(long* _First, long* _Last, long* _Dest, std.TimestampAllocator* _Al)
     {
         uint num = (uint)(int)(((nint)_Last - (nint)_First) >> 3);
         int num2 = (int)num * 8;
@@ -1587,7 +1587,7 @@ internal unsafe partial class Module1
         }
     }
 
-    internal static long* UninitializedMoveTimestamps(long* _First, long* _Last, long* _Dest, std.FileFrame* _Al, std._Undefined_move_tag param4, std._Range_checked_iterator_tag param5)
+    internal static long* UninitializedMoveTimestamps(long* _First, long* _Last, long* _Dest, std.TimestampAllocator* _Al, std._Undefined_move_tag param4, std._Range_checked_iterator_tag param5)
     {
         uint num = (uint)(int)(((nint)_Last - (nint)_First) >> 3);
         int num2 = (int)num * 8;
@@ -1632,7 +1632,7 @@ internal unsafe partial class Module1
         }
     }
 
-    internal static long* UninitializedCopyTimestampsUnchecked(long* _First, long* _Last, long* _Dest, std.FileFrame* _Al)
+    internal static long* UninitializedCopyTimestampsUnchecked(long* _First, long* _Last, long* _Dest, std.TimestampAllocator* _Al)
     {
         uint num = (uint)(int)(((nint)_Last - (nint)_First) >> 3);
         int num2 = (int)num * 8;
@@ -1658,7 +1658,7 @@ internal unsafe partial class Module1
         }
     }
 
-    internal static long* UninitializedCopyTimestampsScalar(long* _First, long* _Last, long* _Dest, std.FileFrame* param3, std._Scalar_ptr_iterator_tag param4, std._Range_checked_iterator_tag param5)
+    internal static long* UninitializedCopyTimestampsScalar(long* _First, long* _Last, long* _Dest, std.TimestampAllocator* param3, std._Scalar_ptr_iterator_tag param4, std._Range_checked_iterator_tag param5)
     {
         uint num = (uint)(int)(((nint)_Last - (nint)_First) >> 3);
         int num2 = (int)num * 8;
@@ -1974,7 +1974,7 @@ internal unsafe partial class Module1
         {
             ThrowWideStringListLength();
         }
-        std.WideString* value = AllocateWideStrings((std.HashHolder*)thisPtr, _Capacity);
+        std.WideString* value = AllocateWideStrings((std.WideStringAllocator*)thisPtr, _Capacity);
         *(int*)((byte*)thisPtr + 4) = (int)value;
         *(int*)((byte*)thisPtr + 8) = (int)value;
         *(int*)((byte*)thisPtr + 12) = (int)_Capacity * 28 + (int)value;
@@ -2004,18 +2004,18 @@ internal unsafe partial class Module1
         *(int*)((byte*)thisPtr + 12) = 0;
     }
 
-    internal static std.WideStringAllocatorRebind* CopyWideStringAllocatorRebind(std.WideStringAllocatorRebind* thisPtr, std.HashHolder* param1)
+    internal static std.WideStringAllocatorRebind* CopyWideStringAllocatorRebind(std.WideStringAllocatorRebind* thisPtr, std.WideStringAllocator* param1)
     {
         return thisPtr;
     }
 
-    internal static std.HashHolder* CopyWideStringAllocator(std.HashHolder* thisPtr)
+    internal static std.WideStringAllocator* CopyWideStringAllocator(std.WideStringAllocator* thisPtr)
     {
         return thisPtr;
     }
 
     [SpecialName]
-    internal static std.HashHolder* CopyWideStringAllocator(std.HashHolder* thisPtr, std.HashHolder* param1)
+    internal static std.WideStringAllocator* CopyWideStringAllocator(std.WideStringAllocator* thisPtr, std.WideStringAllocator* param1)
     {
         return thisPtr;
     }
@@ -2112,7 +2112,7 @@ internal unsafe partial class Module1
         }
     }
 
-    internal static void DeallocateWideStrings(std.HashHolder* thisPtr, std.WideString* _Ptr, uint param2)
+    internal static void DeallocateWideStrings(std.WideStringAllocator* thisPtr, std.WideString* _Ptr, uint param2)
     {
         delete((void*)_Ptr);
     }
@@ -2145,7 +2145,7 @@ internal unsafe partial class Module1
         return (*(int*)((byte*)thisPtr + 4) - *(int*)((byte*)_Right + 4)) / 28;
     }
 
-    internal static uint WideStringAllocatorMaxSize(std.HashHolder* thisPtr)
+    internal static uint WideStringAllocatorMaxSize(std.WideStringAllocator* thisPtr)
     {
         return 153391689u;
     }
@@ -2178,7 +2178,7 @@ internal unsafe partial class Module1
         return result;
     }
 
-    internal static void DestroyWideStrings(std.WideString* _First, std.WideString* _Last, std.HashHolder* _Al)
+    internal static void DestroyWideStrings(std.WideString* _First, std.WideString* _Last, std.WideStringAllocator* _Al)
     {
         std.WideString* it = _First;
         if (_First != _Last)
@@ -2229,7 +2229,7 @@ internal unsafe partial class Module1
         return _Nonscalar_ptr_iterator_tag;
     }
 
-    internal static void DestroyWideStrings(std.WideString* _First, std.WideString* _Last, std.HashHolder* _Al, std._Nonscalar_ptr_iterator_tag param3)
+    internal static void DestroyWideStrings(std.WideString* _First, std.WideString* _Last, std.WideStringAllocator* _Al, std._Nonscalar_ptr_iterator_tag param3)
     {
         if (_First != _Last)
         {
@@ -2288,7 +2288,7 @@ internal unsafe partial class Module1
         return result;
     }
 
-    internal static void ConstructWideStringAt(std.HashHolder* thisPtr, std.WideString* _Ptr, std.WideString* _Val)
+    internal static void ConstructWideStringAt(std.WideStringAllocator* thisPtr, std.WideString* _Ptr, std.WideString* _Val)
     {
         std.WideString* value = _Ptr;
         void* where = _Ptr;
@@ -2310,7 +2310,7 @@ internal unsafe partial class Module1
         }
     }
 
-    internal static void DestroyWideStringAt(std.HashHolder* thisPtr, std.WideString* _Ptr)
+    internal static void DestroyWideStringAt(std.WideStringAllocator* thisPtr, std.WideString* _Ptr)
     {
         DestroyWideString(_Ptr);
     }
@@ -2627,7 +2627,7 @@ internal unsafe partial class Module1
         {
             ThrowSampleInfoListLength();
         }
-        TSampleInfo* value = AllocateSampleInfos((std.IndexBuffer*)thisPtr, _Capacity);
+        TSampleInfo* value = AllocateSampleInfos((std.SampleInfoAllocator*)thisPtr, _Capacity);
         *(int*)((byte*)thisPtr + 4) = (int)value;
         *(int*)((byte*)thisPtr + 8) = (int)value;
         *(int*)((byte*)thisPtr + 12) = (int)_Capacity * 16 + (int)value;
@@ -2646,18 +2646,18 @@ internal unsafe partial class Module1
         *(int*)((byte*)thisPtr + 12) = 0;
     }
 
-    internal static std.SampleInfoAllocatorRebind* CopySampleInfoAllocatorRebind(std.SampleInfoAllocatorRebind* thisPtr, std.IndexBuffer* param1)
+    internal static std.SampleInfoAllocatorRebind* CopySampleInfoAllocatorRebind(std.SampleInfoAllocatorRebind* thisPtr, std.SampleInfoAllocator* param1)
     {
         return thisPtr;
     }
 
-    internal static std.IndexBuffer* CopySampleInfoAllocator(std.IndexBuffer* thisPtr)
+    internal static std.SampleInfoAllocator* CopySampleInfoAllocator(std.SampleInfoAllocator* thisPtr)
     {
         return thisPtr;
     }
 
     [SpecialName]
-    internal static std.IndexBuffer* CopySampleInfoAllocator(std.IndexBuffer* thisPtr, std.IndexBuffer* param1)
+    internal static std.SampleInfoAllocator* CopySampleInfoAllocator(std.SampleInfoAllocator* thisPtr, std.SampleInfoAllocator* param1)
     {
         return thisPtr;
     }
@@ -2671,7 +2671,7 @@ internal unsafe partial class Module1
     {
     }
 
-    internal static void DeallocateSampleInfos(std.IndexBuffer* thisPtr, TSampleInfo* _Ptr, uint param2)
+    internal static void DeallocateSampleInfos(std.SampleInfoAllocator* thisPtr, TSampleInfo* _Ptr, uint param2)
     {
         delete((void*)_Ptr);
     }
@@ -2709,7 +2709,7 @@ internal unsafe partial class Module1
         return *(int*)((byte*)thisPtr + 4) != *(int*)((byte*)_Right + 4);
     }
 
-    internal static uint SampleInfoAllocatorMaxSize(std.IndexBuffer* thisPtr)
+    internal static uint SampleInfoAllocatorMaxSize(std.SampleInfoAllocator* thisPtr)
     {
         return 268435455u;
     }
@@ -2753,7 +2753,7 @@ internal unsafe partial class Module1
         return thisPtr;
     }
 
-    internal static void DestroySampleInfos(TSampleInfo* _First, TSampleInfo* _Last, std.IndexBuffer* _Al)
+    internal static void DestroySampleInfos(TSampleInfo* _First, TSampleInfo* _Last, std.SampleInfoAllocator* _Al)
     {
     }
 
@@ -2773,7 +2773,7 @@ internal unsafe partial class Module1
         return _Nonscalar_ptr_iterator_tag;
     }
 
-    internal static void DestroySampleInfos(TSampleInfo* _First, TSampleInfo* _Last, std.IndexBuffer* _Al, std._Nonscalar_ptr_iterator_tag param3)
+    internal static void DestroySampleInfos(TSampleInfo* _First, TSampleInfo* _Last, std.SampleInfoAllocator* _Al, std._Nonscalar_ptr_iterator_tag param3)
     {
     }
 
@@ -2783,7 +2783,7 @@ internal unsafe partial class Module1
         return _Undefined_move_tag;
     }
 
-    internal static void DestroySampleInfoAt(std.IndexBuffer* thisPtr, TSampleInfo* _Ptr)
+    internal static void DestroySampleInfoAt(std.SampleInfoAllocator* thisPtr, TSampleInfo* _Ptr)
     {
     }
 
@@ -3001,7 +3001,7 @@ internal unsafe partial class Module1
         {
             ThrowFrameInfoListLength();
         }
-        DllWmv2Avi.FramesInfo.Info* format = AllocateFrameInfos((std.BitVector*)thisPtr, _Capacity);
+        DllWmv2Avi.FramesInfo.Info* format = AllocateFrameInfos((std.FrameInfoAllocator*)thisPtr, _Capacity);
         *(int*)((byte*)thisPtr + 4) = (int)format;
         *(int*)((byte*)thisPtr + 8) = (int)format;
         *(int*)((byte*)thisPtr + 12) = (int)_Capacity * 16 + (int)format;
@@ -3020,12 +3020,12 @@ internal unsafe partial class Module1
         *(int*)((byte*)thisPtr + 12) = 0;
     }
 
-    internal static std.FrameInfoAllocatorRebind* CopyFrameInfoAllocatorRebind(std.FrameInfoAllocatorRebind* thisPtr, std.BitVector* param1)
+    internal static std.FrameInfoAllocatorRebind* CopyFrameInfoAllocatorRebind(std.FrameInfoAllocatorRebind* thisPtr, std.FrameInfoAllocator* param1)
     {
         return thisPtr;
     }
 
-    internal static std.BitVector* CopyFrameInfoAllocator(std.BitVector* thisPtr)
+    internal static std.FrameInfoAllocator* CopyFrameInfoAllocator(std.FrameInfoAllocator* thisPtr)
     {
         return thisPtr;
     }
@@ -3072,7 +3072,7 @@ internal unsafe partial class Module1
         {
             ThrowTrimFragmentListLength();
         }
-        DllWmv2Avi.TFragment* value = AllocateTrimFragments((std.InputQueue*)thisPtr, _Capacity);
+        DllWmv2Avi.TFragment* value = AllocateTrimFragments((std.TrimFragmentAllocator*)thisPtr, _Capacity);
         *(int*)((byte*)thisPtr + 4) = (int)value;
         *(int*)((byte*)thisPtr + 8) = (int)value;
         *(int*)((byte*)thisPtr + 12) = (int)_Capacity * 16 + (int)value;
@@ -3091,18 +3091,18 @@ internal unsafe partial class Module1
         *(int*)((byte*)thisPtr + 12) = 0;
     }
 
-    internal static std.TrimFragmentAllocatorRebind* CopyTrimFragmentAllocatorRebind(std.TrimFragmentAllocatorRebind* thisPtr, std.InputQueue* param1)
+    internal static std.TrimFragmentAllocatorRebind* CopyTrimFragmentAllocatorRebind(std.TrimFragmentAllocatorRebind* thisPtr, std.TrimFragmentAllocator* param1)
     {
         return thisPtr;
     }
 
-    internal static std.InputQueue* CopyTrimFragmentAllocator(std.InputQueue* thisPtr)
+    internal static std.TrimFragmentAllocator* CopyTrimFragmentAllocator(std.TrimFragmentAllocator* thisPtr)
     {
         return thisPtr;
     }
 
     [SpecialName]
-    internal static std.InputQueue* CopyTrimFragmentAllocator(std.InputQueue* thisPtr, std.InputQueue* param1)
+    internal static std.TrimFragmentAllocator* CopyTrimFragmentAllocator(std.TrimFragmentAllocator* thisPtr, std.TrimFragmentAllocator* param1)
     {
         return thisPtr;
     }
@@ -3162,7 +3162,7 @@ internal unsafe partial class Module1
         {
             ThrowTrimFragmentMsListLength();
         }
-        DllWmv2Avi.TFragment_ms* value = AllocateTrimFragmentsMs((std.IteratorBase*)thisPtr, _Capacity);
+        DllWmv2Avi.TFragment_ms* value = AllocateTrimFragmentsMs((std.TrimFragmentMsAllocator*)thisPtr, _Capacity);
         *(int*)((byte*)thisPtr + 4) = (int)value;
         *(int*)((byte*)thisPtr + 8) = (int)value;
         *(int*)((byte*)thisPtr + 12) = (int)_Capacity * 16 + (int)value;
@@ -3181,18 +3181,18 @@ internal unsafe partial class Module1
         *(int*)((byte*)thisPtr + 12) = 0;
     }
 
-    internal static std.TrimFragmentMsAllocatorRebind* CopyTrimFragmentMsAllocatorRebind(std.TrimFragmentMsAllocatorRebind* thisPtr, std.IteratorBase* param1)
+    internal static std.TrimFragmentMsAllocatorRebind* CopyTrimFragmentMsAllocatorRebind(std.TrimFragmentMsAllocatorRebind* thisPtr, std.TrimFragmentMsAllocator* param1)
     {
         return thisPtr;
     }
 
-    internal static std.IteratorBase* CopyTrimFragmentMsAllocator(std.IteratorBase* thisPtr)
+    internal static std.TrimFragmentMsAllocator* CopyTrimFragmentMsAllocator(std.TrimFragmentMsAllocator* thisPtr)
     {
         return thisPtr;
     }
 
     [SpecialName]
-    internal static std.IteratorBase* CopyTrimFragmentMsAllocator(std.IteratorBase* thisPtr, std.IteratorBase* thisPtr2)
+    internal static std.TrimFragmentMsAllocator* CopyTrimFragmentMsAllocator(std.TrimFragmentMsAllocator* thisPtr, std.TrimFragmentMsAllocator* thisPtr2)
     {
         return thisPtr;
     }
@@ -3206,7 +3206,7 @@ internal unsafe partial class Module1
     {
     }
 
-    internal static void DeallocateTrimFragments(std.InputQueue* thisPtr, DllWmv2Avi.TFragment* _Ptr, uint param2)
+    internal static void DeallocateTrimFragments(std.TrimFragmentAllocator* thisPtr, DllWmv2Avi.TFragment* _Ptr, uint param2)
     {
         delete((void*)_Ptr);
     }
@@ -3220,7 +3220,7 @@ internal unsafe partial class Module1
     {
     }
 
-    internal static void DeallocateTrimFragmentsMs(std.IteratorBase* thisPtr, DllWmv2Avi.TFragment_ms* _Ptr, uint param2)
+    internal static void DeallocateTrimFragmentsMs(std.TrimFragmentMsAllocator* thisPtr, DllWmv2Avi.TFragment_ms* _Ptr, uint param2)
     {
         delete((void*)_Ptr);
     }
@@ -3279,12 +3279,12 @@ internal unsafe partial class Module1
         return *(int*)((byte*)thisPtr + 4) != *(int*)((byte*)_Right + 4);
     }
 
-    internal static uint TrimFragmentAllocatorMaxSize(std.InputQueue* thisPtr)
+    internal static uint TrimFragmentAllocatorMaxSize(std.TrimFragmentAllocator* thisPtr)
     {
         return 268435455u;
     }
 
-    internal static uint TrimFragmentMsAllocatorMaxSize(std.IteratorBase* thisPtr)
+    internal static uint TrimFragmentMsAllocatorMaxSize(std.TrimFragmentMsAllocator* thisPtr)
     {
         return 268435455u;
     }
@@ -3349,11 +3349,11 @@ internal unsafe partial class Module1
         return thisPtr;
     }
 
-    internal static void DestroyTrimFragments(DllWmv2Avi.TFragment* _First, DllWmv2Avi.TFragment* _Last, std.InputQueue* _Al)
+    internal static void DestroyTrimFragments(DllWmv2Avi.TFragment* _First, DllWmv2Avi.TFragment* _Last, std.TrimFragmentAllocator* _Al)
     {
     }
 
-    internal static void DestroyTrimFragmentsMs(DllWmv2Avi.TFragment_ms* _First, DllWmv2Avi.TFragment_ms* _Last, std.IteratorBase* _Al)
+    internal static void DestroyTrimFragmentsMs(DllWmv2Avi.TFragment_ms* _First, DllWmv2Avi.TFragment_ms* _Last, std.TrimFragmentMsAllocator* _Al)
     {
     }
 
@@ -3389,7 +3389,7 @@ internal unsafe partial class Module1
         return _Nonscalar_ptr_iterator_tag;
     }
 
-    internal static void DestroyTrimFragments(DllWmv2Avi.TFragment* _First, DllWmv2Avi.TFragment* _Last, std.InputQueue* _Al, std._Nonscalar_ptr_iterator_tag param3)
+    internal static void DestroyTrimFragments(DllWmv2Avi.TFragment* _First, DllWmv2Avi.TFragment* _Last, std.TrimFragmentAllocator* _Al, std._Nonscalar_ptr_iterator_tag param3)
     {
     }
 
@@ -3399,7 +3399,7 @@ internal unsafe partial class Module1
         return _Undefined_move_tag;
     }
 
-    internal static void DestroyTrimFragmentsMs(DllWmv2Avi.TFragment_ms* _First, DllWmv2Avi.TFragment_ms* _Last, std.IteratorBase* _Al, std._Nonscalar_ptr_iterator_tag param3)
+    internal static void DestroyTrimFragmentsMs(DllWmv2Avi.TFragment_ms* _First, DllWmv2Avi.TFragment_ms* _Last, std.TrimFragmentMsAllocator* _Al, std._Nonscalar_ptr_iterator_tag param3)
     {
     }
 
@@ -3409,11 +3409,11 @@ internal unsafe partial class Module1
         return _Undefined_move_tag;
     }
 
-    internal static void DestroyTrimFragmentAt(std.InputQueue* thisPtr, DllWmv2Avi.TFragment* _Ptr)
+    internal static void DestroyTrimFragmentAt(std.TrimFragmentAllocator* thisPtr, DllWmv2Avi.TFragment* _Ptr)
     {
     }
 
-    internal static void DestroyTrimFragmentMsAt(std.IteratorBase* thisPtr, DllWmv2Avi.TFragment_ms* _Ptr)
+    internal static void DestroyTrimFragmentMsAt(std.TrimFragmentMsAllocator* thisPtr, DllWmv2Avi.TFragment_ms* _Ptr)
     {
     }
 
@@ -3507,7 +3507,7 @@ internal unsafe partial class Module1
         {
             ThrowTimestampListLength();
         }
-        long* value = AllocateTimestamps((std.FileFrame*)thisPtr, _Capacity);
+        long* value = AllocateTimestamps((std.TimestampAllocator*)thisPtr, _Capacity);
         *(int*)((byte*)thisPtr + 4) = (int)value;
         *(int*)((byte*)thisPtr + 8) = (int)value;
         *(int*)((byte*)thisPtr + 12) = (int)_Capacity * 8 + (int)value;
@@ -3526,12 +3526,12 @@ internal unsafe partial class Module1
         *(int*)((byte*)thisPtr + 12) = 0;
     }
 
-    internal static std.TimestampAllocatorRebind* CopyTimestampAllocatorRebind(std.TimestampAllocatorRebind* thisPtr, std.FileFrame* param1)
+    internal static std.TimestampAllocatorRebind* CopyTimestampAllocatorRebind(std.TimestampAllocatorRebind* thisPtr, std.TimestampAllocator* param1)
     {
         return thisPtr;
     }
 
-    internal static std.FileFrame* CopyTimestampAllocator(std.FileFrame* thisPtr)
+    internal static std.TimestampAllocator* CopyTimestampAllocator(std.TimestampAllocator* thisPtr)
     {
         return thisPtr;
     }
