@@ -441,7 +441,7 @@ internal class Task
             FramesInfo* framesInfo = (FramesInfo*)Module1.@new(32u);
             try
             {
-                m_pFramesInfo = framesInfo != null ? Module1.bsz(framesInfo) : null;
+                m_pFramesInfo = framesInfo != null ? Module1.ConstructFramesInfo(framesInfo) : null;
             }
             catch
             {
@@ -737,7 +737,7 @@ internal class Task
             FramesInfo* framesInfo = (FramesInfo*)Module1.@new(32u);
             try
             {
-                m_pFramesInfo = framesInfo != null ? Module1.bsz(framesInfo) : null;
+                m_pFramesInfo = framesInfo != null ? Module1.ConstructFramesInfo(framesInfo) : null;
             }
             catch
             {

@@ -112,7 +112,7 @@ internal unsafe partial class Module1
         return name.EndsWith(".mpg") || name.EndsWith(".mpeg");
     }
 
-    internal static FramesInfo* bsz(FramesInfo* thisPtr)
+    internal static FramesInfo* ConstructFramesInfo(FramesInfo* thisPtr)
     {
         InitFrameInfoList((std.FrameInfoList*)thisPtr);
         *(long*)((byte*)thisPtr + 16) = 0L;
