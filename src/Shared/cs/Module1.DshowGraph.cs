@@ -100,7 +100,7 @@ internal unsafe partial class Module1
             && (hr = QueryInterfaceSlot(graph, IID_IMediaControl, p + 12)) >= 0)
         {
             *(int*)(p + 8) = 1;
-            EmptyGraphHookA(thisPtr);
+            BeforeGraphRun(thisPtr);
             hr = ((IMediaControl*)*(int*)(p + 12))->Run();
         }
         if (hr < 0)
@@ -164,7 +164,7 @@ internal unsafe partial class Module1
         if (*(int*)(p + 12) != 0)
         {
             ((IMediaControl*)*(int*)(p + 12))->Stop();
-            EmptyGraphHookB(thisPtr);
+            AfterGraphStop(thisPtr);
         }
         ReleaseInterface(p + 2044);
         ReleaseInterface(p + 2028);
@@ -283,10 +283,10 @@ internal unsafe partial class Module1
         {
             s_pTrimmerMpegVtbl = MakeVtable(
                 (nint)(delegate*<TrimmerMPEG*, _GUID*, void**, int>)&QueryTrimmerMpegInterface,
-                (nint)(delegate*<TrimmerMPEG*, uint>)&GetMpegMajorValue,
-                (nint)(delegate*<TrimmerMPEG*, uint>)&GetMpegMinorValue,
-                (nint)(delegate*<TrimmerMPEG*, void*, int>)&OnMpegFilterSelecting,
-                (nint)(delegate*<TrimmerMPEG*, IBaseFilter*, int>)&OnMpegFilterSelected);
+                (nint)(delegate*<TrimmerMPEG*, uint>)&AddTrimmerMpegRef,
+                (nint)(delegate*<TrimmerMPEG*, uint>)&ReleaseTrimmerMpegRef,
+                (nint)(delegate*<TrimmerMPEG*, void*, int>)&OnMpegFilterSelected,
+                (nint)(delegate*<TrimmerMPEG*, IBaseFilter*, int>)&OnMpegFilterCreated);
         }
         *(int*)thisPtr = s_pTrimmerMpegVtbl;
         *(int*)((byte*)thisPtr + 4) = (int)CreateGraphWindow(thisPtr, &TrimmerMpegWndProc, "TrimmerMPEG");
@@ -302,7 +302,7 @@ internal unsafe partial class Module1
     }
 
     // IAMGraphBuilderCallback::SelectedFilter: every filter the graph picks may be used.
-    internal static int OnMpegFilterSelecting(TrimmerMPEG* thisPtr, void* pMon)
+    internal static int OnMpegFilterSelected(TrimmerMPEG* thisPtr, void* pMon)
     {
         return 0;
     }

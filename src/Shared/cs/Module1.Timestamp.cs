@@ -18,7 +18,7 @@ internal unsafe partial class Module1
                 (nint)(delegate*<TimestampGraph*, uint>)&AddTimestampRef,
                 (nint)(delegate*<TimestampGraph*, uint>)&ReleaseTimestampRef,
                 (nint)(delegate*<TimestampGraph*, double, IMediaSample*, int>)&OnTimestampFrame,
-                (nint)(delegate*<TimestampGraph*, double, byte*, int, int>)&OnTimestampSample);
+                (nint)(delegate*<TimestampGraph*, double, byte*, int, int>)&OnTimestampBuffer);
         }
         *(int*)thisPtr = s_pTimestampGraphVtbl;
         *(long*)((byte*)thisPtr + 2056) = llStartTime;

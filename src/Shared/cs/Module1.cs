@@ -1021,11 +1021,11 @@ internal unsafe partial class Module1
         return GetPin(pFilter, _PinDirection.PINDIR_OUTPUT, nPin, ppPin);
     }
 
-    internal static void EmptyGraphHookA(DshowGraph* pGraph)
+    internal static void BeforeGraphRun(DshowGraph* pGraph)
     {
     }
 
-    internal static void EmptyGraphHookB(DshowGraph* pGraph)
+    internal static void AfterGraphStop(DshowGraph* pGraph)
     {
     }
 
@@ -1687,17 +1687,17 @@ internal unsafe partial class Module1
         return *(long*)thisPtr;
     }
 
-    internal static uint GetMpegMajorValue(TrimmerMPEG* thisPtr)
+    internal static uint AddTrimmerMpegRef(TrimmerMPEG* thisPtr)
     {
         return 2u;
     }
 
-    internal static uint GetMpegMinorValue(TrimmerMPEG* thisPtr)
+    internal static uint ReleaseTrimmerMpegRef(TrimmerMPEG* thisPtr)
     {
         return 1u;
     }
 
-    internal static int OnMpegFilterSelected(TrimmerMPEG* thisPtr, IBaseFilter* pFil)
+    internal static int OnMpegFilterCreated(TrimmerMPEG* thisPtr, IBaseFilter* pFil)
     {
         return 0;
     }
@@ -3453,7 +3453,7 @@ internal unsafe partial class Module1
         return (uint)remaining;
     }
 
-    internal static int OnTimestampSample(TimestampGraph* thisPtr, double SampleTime, byte* pBuffer, int BufferLen)
+    internal static int OnTimestampBuffer(TimestampGraph* thisPtr, double SampleTime, byte* pBuffer, int BufferLen)
     {
         return 0;
     }
