@@ -386,7 +386,7 @@ internal unsafe partial class Module1
 
     internal static int NoOpCookieCallback(void* cookie)
     {
-        GC.KeepAlive((object)0x7fffffff);
+        GC.KeepAlive(0x7fffffff);
         return 0;
     }
 
@@ -581,9 +581,8 @@ internal unsafe partial class Module1
     [DebuggerStepThrough]
     internal static int _initatexit_m()
     {
-        bool value = true;
         int num = 0;
-        if (EnsureAtExitInitialized() == value)
+        if (EnsureAtExitInitialized())
         {
             IntPtr source = Marshal.AllocHGlobal(128);
             ExitListBegin = (delegate*<void>*)_encode_pointer(source.ToPointer());
@@ -597,8 +596,7 @@ internal unsafe partial class Module1
     [DebuggerStepThrough]
     internal static int _initatexit_app_domain()
     {
-        bool value = true;
-        if (EnsureAtExitInitialized() == value)
+        if (EnsureAtExitInitialized())
         {
             IntPtr source = Marshal.AllocHGlobal(128);
             __onexitbegin_app_domain = (delegate*<void>*)_encode_pointer(source.ToPointer());
@@ -825,7 +823,7 @@ internal unsafe partial class Module1
 
     internal static void DeallocateFrameInfos(std.FrameInfoAllocator* thisPtr, DllWmv2Avi.FramesInfo.Info* _Ptr, uint __unnamed001)
     {
-        delete((void*)_Ptr);
+        delete(_Ptr);
     }
 
     internal static ATL.ComPointerA* InitComPointerA(ATL.ComPointerA* thisPtr)
@@ -963,8 +961,7 @@ internal unsafe partial class Module1
 
     internal static std._Nonscalar_ptr_iterator_tag FrameInfoPointerCategory(DllWmv2Avi.FramesInfo.Info** param1, DllWmv2Avi.FramesInfo.Info** param2)
     {
-        std._Nonscalar_ptr_iterator_tag _Nonscalar_ptr_iterator_tag = default(std._Nonscalar_ptr_iterator_tag);
-        return _Nonscalar_ptr_iterator_tag;
+        return default(std._Nonscalar_ptr_iterator_tag);
     }
 
     internal static void DestroyFrameInfos(DllWmv2Avi.FramesInfo.Info* _First, DllWmv2Avi.FramesInfo.Info* _Last, std.FrameInfoAllocator* _Al, std._Nonscalar_ptr_iterator_tag param3)
@@ -973,8 +970,7 @@ internal unsafe partial class Module1
 
     internal static std._Undefined_move_tag FrameInfoMoveCategory(DllWmv2Avi.FramesInfo.Info** param1)
     {
-        std._Undefined_move_tag _Undefined_move_tag = default(std._Undefined_move_tag);
-        return _Undefined_move_tag;
+        return default(std._Undefined_move_tag);
     }
 
     internal static void DestroyFrameInfo(std.FrameInfoAllocator* thisPtr, DllWmv2Avi.FramesInfo.Info* _Ptr)
@@ -1325,19 +1321,19 @@ internal unsafe partial class Module1
 
     internal static void DeallocateTimestamps(std.TimestampAllocator* thisPtr, long* _Ptr, uint __unnamed001)
     {
-        delete((void*)_Ptr);
+        delete(_Ptr);
     }
 
-    internal static std.TimestampIterator* InitTimestampIterator(std.TimestampIterator* value, long* _Ptr, std._Container_base* _Pvector)
+    internal static std.TimestampIterator* InitTimestampIterator(std.TimestampIterator* result, long* _Ptr, std._Container_base* _Pvector)
     {
-        *(int*)value = 0;
+        *(int*)result = 0;
         if (_Pvector == null || (uint)*(int*)((byte*)_Pvector + 4) > (uint)_Ptr || (uint)_Ptr > (uint)*(int*)((byte*)_Pvector + 8))
         {
             _invalid_parameter_noinfo();
         }
-        *(int*)value = (int)_Pvector;
-        *(int*)((byte*)value + 4) = (int)_Ptr;
-        return value;
+        *(int*)result = (int)_Pvector;
+        *(int*)((byte*)result + 4) = (int)_Ptr;
+        return result;
     }
 
     internal static int TimestampIteratorDistance(std.TimestampIterator* thisPtr, std.TimestampConstIterator* _Right)
@@ -1366,16 +1362,16 @@ internal unsafe partial class Module1
         return 536870911u;
     }
 
-    internal static std.TimestampConstIterator* InitTimestampConstIterator(std.TimestampConstIterator* value, long* _Ptr, std._Container_base* _Pvector)
+    internal static std.TimestampConstIterator* InitTimestampConstIterator(std.TimestampConstIterator* result, long* _Ptr, std._Container_base* _Pvector)
     {
-        *(int*)value = 0;
+        *(int*)result = 0;
         if (_Pvector == null || (uint)*(int*)((byte*)_Pvector + 4) > (uint)_Ptr || (uint)_Ptr > (uint)*(int*)((byte*)_Pvector + 8))
         {
             _invalid_parameter_noinfo();
         }
-        *(int*)value = (int)_Pvector;
-        *(int*)((byte*)value + 4) = (int)_Ptr;
-        return value;
+        *(int*)result = (int)_Pvector;
+        *(int*)((byte*)result + 4) = (int)_Ptr;
+        return result;
     }
 
     internal static int TimestampConstIteratorDistance(std.TimestampConstIterator* thisPtr, std.TimestampConstIterator* _Right)
@@ -1412,7 +1408,7 @@ internal unsafe partial class Module1
         nint result = num + (nint)_Dest;
         if (count > 0)
         {
-            memmove_s((void*)_Dest, (uint)num, (void*)_First, (uint)num);
+            memmove_s(_Dest, (uint)num, _First, (uint)num);
         }
         return (long*)result;
     }
@@ -1444,7 +1440,7 @@ internal unsafe partial class Module1
         nint result = num2 + (nint)_Ptr;
         if (num > 0u)
         {
-            memmove_s((void*)_Ptr, (uint)num2, (void*)_First, (uint)num2);
+            memmove_s(_Ptr, (uint)num2, _First, (uint)num2);
         }
         return (long*)result;
     }
@@ -1470,7 +1466,7 @@ internal unsafe partial class Module1
         long* num2 = (long*)((byte*)_Dest - num);
         if (count > 0)
         {
-            memmove_s((void*)num2, (uint)num, (void*)_First, (uint)num);
+            memmove_s(num2, (uint)num, _First, (uint)num);
         }
         return num2;
     }
@@ -1487,8 +1483,7 @@ internal unsafe partial class Module1
 
     internal static std._Scalar_ptr_iterator_tag TimestampPointerCategory(long** param1, long** param2)
     {
-        std._Scalar_ptr_iterator_tag _Scalar_ptr_iterator_tag = default(std._Scalar_ptr_iterator_tag);
-        return _Scalar_ptr_iterator_tag;
+        return default(std._Scalar_ptr_iterator_tag);
     }
 
     internal static long* CopyTimestampsChecked(long* _First, long* _Last, long* _Dest, std.random_access_iterator_tag param3, std._Scalar_ptr_iterator_tag param4, std._Range_checked_iterator_tag param5)
@@ -1498,7 +1493,7 @@ internal unsafe partial class Module1
         nint result = num + (nint)_Dest;
         if (count > 0)
         {
-            memmove_s((void*)_Dest, (uint)num, (void*)_First, (uint)num);
+            memmove_s(_Dest, (uint)num, _First, (uint)num);
         }
         return (long*)result;
     }
@@ -1530,7 +1525,7 @@ internal unsafe partial class Module1
         nint result = num2 + (nint)_Dest;
         if (num > 0u)
         {
-            memmove_s((void*)_Dest, (uint)num2, (void*)_First, (uint)num2);
+            memmove_s(_Dest, (uint)num2, _First, (uint)num2);
         }
         return (long*)result;
     }
@@ -1550,8 +1545,7 @@ internal unsafe partial class Module1
 
     internal static std._Undefined_move_tag TimestampMoveCategory(long** param1)
     {
-        std._Undefined_move_tag _Undefined_move_tag = default(std._Undefined_move_tag);
-        return _Undefined_move_tag;
+        return default(std._Undefined_move_tag);
     }
 
     internal static long* CopyTimestampsBackwardChecked(long* _First, long* _Last, long* _Dest, std.random_access_iterator_tag param3, std._Undefined_move_tag param4, std._Range_checked_iterator_tag param5)
@@ -1561,7 +1555,7 @@ internal unsafe partial class Module1
         long* num2 = (long*)((byte*)_Dest - num);
         if (count > 0)
         {
-            memmove_s((void*)num2, (uint)num, (void*)_First, (uint)num);
+            memmove_s(num2, (uint)num, _First, (uint)num);
         }
         return num2;
     }
@@ -1594,7 +1588,7 @@ internal unsafe partial class Module1
         nint result = num2 + (nint)_Dest;
         if (num > 0u)
         {
-            memmove_s((void*)_Dest, (uint)num2, (void*)_First, (uint)num2);
+            memmove_s(_Dest, (uint)num2, _First, (uint)num2);
         }
         return (long*)result;
     }
@@ -1606,7 +1600,7 @@ internal unsafe partial class Module1
         long* num2 = (long*)((byte*)_Dest - num);
         if (count > 0)
         {
-            memmove_s((void*)num2, (uint)num, (void*)_First, (uint)num);
+            memmove_s(num2, (uint)num, _First, (uint)num);
         }
         return num2;
     }
@@ -1639,7 +1633,7 @@ internal unsafe partial class Module1
         nint result = num2 + (nint)_Dest;
         if (num > 0u)
         {
-            memmove_s((void*)_Dest, (uint)num2, (void*)_First, (uint)num2);
+            memmove_s(_Dest, (uint)num2, _First, (uint)num2);
         }
         return (long*)result;
     }
@@ -1665,7 +1659,7 @@ internal unsafe partial class Module1
         nint result = num2 + (nint)_Dest;
         if (num > 0u)
         {
-            memmove_s((void*)_Dest, (uint)num2, (void*)_First, (uint)num2);
+            memmove_s(_Dest, (uint)num2, _First, (uint)num2);
         }
         return (long*)result;
     }
@@ -2114,7 +2108,7 @@ internal unsafe partial class Module1
 
     internal static void DeallocateWideStrings(std.WideStringAllocator* thisPtr, std.WideString* _Ptr, uint param2)
     {
-        delete((void*)_Ptr);
+        delete(_Ptr);
     }
 
     internal static ATL.ObjectWithSitePtr* InitObjectWithSitePtr(ATL.ObjectWithSitePtr* thisPtr)
@@ -2225,8 +2219,7 @@ internal unsafe partial class Module1
 
     internal static std._Nonscalar_ptr_iterator_tag WideStringPointerCategory(std.WideString** param1, std.WideString** param2)
     {
-        std._Nonscalar_ptr_iterator_tag _Nonscalar_ptr_iterator_tag = default(std._Nonscalar_ptr_iterator_tag);
-        return _Nonscalar_ptr_iterator_tag;
+        return default(std._Nonscalar_ptr_iterator_tag);
     }
 
     internal static void DestroyWideStrings(std.WideString* _First, std.WideString* _Last, std.WideStringAllocator* _Al, std._Nonscalar_ptr_iterator_tag param3)
@@ -2267,8 +2260,7 @@ internal unsafe partial class Module1
 
     internal static std._Swap_move_tag WideStringMoveCategory(std.WideString** param1)
     {
-        std._Swap_move_tag _Swap_move_tag = default(std._Swap_move_tag);
-        return _Swap_move_tag;
+        return default(std._Swap_move_tag);
     }
 
     internal static std.WideString* CopyWideStringsBackwardChecked(std.WideString* _First, std.WideString* _Last, std.WideString* _Dest, std.random_access_iterator_tag param3, std._Swap_move_tag param4, std._Range_checked_iterator_tag param5)
@@ -2305,7 +2297,7 @@ internal unsafe partial class Module1
         {
             if (!flag)
             {
-                delete((void*)value, where);
+                delete(value, where);
             }
         }
     }
@@ -2352,7 +2344,7 @@ internal unsafe partial class Module1
         {
             if (!flag)
             {
-                delete((void*)value, where);
+                delete(value, where);
             }
         }
     }
@@ -2367,9 +2359,9 @@ internal unsafe partial class Module1
         DestroyWideString(thisPtr);
         if ((param1 & 1u) != 0u)
         {
-            delete((void*)thisPtr);
+            delete(thisPtr);
         }
-        return (void*)thisPtr;
+        return thisPtr;
     }
 
     internal static void SwapWideStringValues(std.WideString* _Left, std.WideString* _Right)
@@ -2469,7 +2461,7 @@ internal unsafe partial class Module1
         if (remaining == 0 && thisPtr != null)
         {
             DestructFrameCounter(thisPtr);
-            delete((void*)thisPtr);
+            delete(thisPtr);
         }
         return (uint)remaining;
     }
@@ -2479,9 +2471,9 @@ internal unsafe partial class Module1
         DestructFrameCounter(thisPtr);
         if ((param1 & 1u) != 0u)
         {
-            delete((void*)thisPtr);
+            delete(thisPtr);
         }
-        return (void*)thisPtr;
+        return thisPtr;
     }
 
     internal static WmvFrameCounterWrapper* CreateFrameCounterWrapper(WmvFrameCounterWrapper* thisPtr)
@@ -2505,7 +2497,7 @@ internal unsafe partial class Module1
         {
             if (!flag)
             {
-                delete((void*)ptr);
+                delete(ptr);
             }
         }
         *(int*)thisPtr = (int)value;
@@ -2518,7 +2510,7 @@ internal unsafe partial class Module1
         if (ptr != null)
         {
             DestructFrameCounter(ptr);
-            delete((void*)ptr);
+            delete(ptr);
         }
     }
 
@@ -2673,7 +2665,7 @@ internal unsafe partial class Module1
 
     internal static void DeallocateSampleInfos(std.SampleInfoAllocator* thisPtr, TSampleInfo* _Ptr, uint param2)
     {
-        delete((void*)_Ptr);
+        delete(_Ptr);
     }
 
     internal static std.SampleInfoIterator* InitSampleInfoIterator(std.SampleInfoIterator* result, TSampleInfo* _Ptr, std._Container_base* _Pvector)
@@ -2769,8 +2761,7 @@ internal unsafe partial class Module1
 
     internal static std._Nonscalar_ptr_iterator_tag SampleInfoPointerCategory(TSampleInfo** param1, TSampleInfo** param2)
     {
-        std._Nonscalar_ptr_iterator_tag _Nonscalar_ptr_iterator_tag = default(std._Nonscalar_ptr_iterator_tag);
-        return _Nonscalar_ptr_iterator_tag;
+        return default(std._Nonscalar_ptr_iterator_tag);
     }
 
     internal static void DestroySampleInfos(TSampleInfo* _First, TSampleInfo* _Last, std.SampleInfoAllocator* _Al, std._Nonscalar_ptr_iterator_tag param3)
@@ -2779,8 +2770,7 @@ internal unsafe partial class Module1
 
     internal static std._Undefined_move_tag SampleInfoMoveCategory(TSampleInfo** param1)
     {
-        std._Undefined_move_tag _Undefined_move_tag = default(std._Undefined_move_tag);
-        return _Undefined_move_tag;
+        return default(std._Undefined_move_tag);
     }
 
     internal static void DestroySampleInfoAt(std.SampleInfoAllocator* thisPtr, TSampleInfo* _Ptr)
@@ -2808,7 +2798,7 @@ internal unsafe partial class Module1
         int i;
         for (i = 0; i < num; i++)
         {
-            text = string.Concat(text, (object)wsz[i]);
+            text = string.Concat(text, wsz[i]);
         }
         return text;
     }
@@ -2818,9 +2808,9 @@ internal unsafe partial class Module1
         fclose((_iobuf*)*(int*)thisPtr);
         if ((param1 & 1u) != 0u)
         {
-            delete((void*)thisPtr);
+            delete(thisPtr);
         }
-        return (void*)thisPtr;
+        return thisPtr;
     }
 
     internal static void* DeleteTrimFragmentList(std.TrimFragmentList* thisPtr, uint param1)
@@ -2835,9 +2825,9 @@ internal unsafe partial class Module1
         *(int*)((byte*)thisPtr + 12) = 0;
         if ((param1 & 1u) != 0u)
         {
-            delete((void*)thisPtr);
+            delete(thisPtr);
         }
-        return (void*)thisPtr;
+        return thisPtr;
     }
 
     internal static void* DeleteTrimFragmentListDouble(std.TrimFragmentListDouble* thisPtr, uint param1)
@@ -2852,9 +2842,9 @@ internal unsafe partial class Module1
         *(int*)((byte*)thisPtr + 12) = 0;
         if ((param1 & 1u) != 0u)
         {
-            delete((void*)thisPtr);
+            delete(thisPtr);
         }
-        return (void*)thisPtr;
+        return thisPtr;
     }
 
     internal static void* DeleteFrameCounterWrapper(WmvFrameCounterWrapper* thisPtr, uint param1)
@@ -2863,13 +2853,13 @@ internal unsafe partial class Module1
         if (ptr != null)
         {
             DestructFrameCounter(ptr);
-            delete((void*)ptr);
+            delete(ptr);
         }
         if ((param1 & 1u) != 0u)
         {
-            delete((void*)thisPtr);
+            delete(thisPtr);
         }
-        return (void*)thisPtr;
+        return thisPtr;
     }
 
     internal static std.FrameInfoList* InitFrameInfoList(std.FrameInfoList* thisPtr)
@@ -3001,10 +2991,10 @@ internal unsafe partial class Module1
         {
             ThrowFrameInfoListLength();
         }
-        DllWmv2Avi.FramesInfo.Info* format = AllocateFrameInfos((std.FrameInfoAllocator*)thisPtr, _Capacity);
-        *(int*)((byte*)thisPtr + 4) = (int)format;
-        *(int*)((byte*)thisPtr + 8) = (int)format;
-        *(int*)((byte*)thisPtr + 12) = (int)_Capacity * 16 + (int)format;
+        DllWmv2Avi.FramesInfo.Info* value = AllocateFrameInfos((std.FrameInfoAllocator*)thisPtr, _Capacity);
+        *(int*)((byte*)thisPtr + 4) = (int)value;
+        *(int*)((byte*)thisPtr + 8) = (int)value;
+        *(int*)((byte*)thisPtr + 12) = (int)_Capacity * 16 + (int)value;
         return true;
     }
 
@@ -3192,7 +3182,7 @@ internal unsafe partial class Module1
     }
 
     [SpecialName]
-    internal static std.TrimFragmentMsAllocator* CopyTrimFragmentMsAllocator(std.TrimFragmentMsAllocator* thisPtr, std.TrimFragmentMsAllocator* thisPtr2)
+    internal static std.TrimFragmentMsAllocator* CopyTrimFragmentMsAllocator(std.TrimFragmentMsAllocator* thisPtr, std.TrimFragmentMsAllocator* param1)
     {
         return thisPtr;
     }
@@ -3208,10 +3198,10 @@ internal unsafe partial class Module1
 
     internal static void DeallocateTrimFragments(std.TrimFragmentAllocator* thisPtr, DllWmv2Avi.TFragment* _Ptr, uint param2)
     {
-        delete((void*)_Ptr);
+        delete(_Ptr);
     }
 
-    internal static uint TrimFragmentMsListMaxSize(std.TrimFragmentListDouble* has_allocator)
+    internal static uint TrimFragmentMsListMaxSize(std.TrimFragmentListDouble* thisPtr)
     {
         return 268435455u;
     }
@@ -3222,7 +3212,7 @@ internal unsafe partial class Module1
 
     internal static void DeallocateTrimFragmentsMs(std.TrimFragmentMsAllocator* thisPtr, DllWmv2Avi.TFragment_ms* _Ptr, uint param2)
     {
-        delete((void*)_Ptr);
+        delete(_Ptr);
     }
 
     internal static int TrimFragmentIteratorDistance(std.TrimFragmentIterator* thisPtr, std.TrimFragmentConstIterator* _Right)
@@ -3369,8 +3359,7 @@ internal unsafe partial class Module1
 
     internal static std._Nonscalar_ptr_iterator_tag TrimFragmentPointerCategory(DllWmv2Avi.TFragment** param1, DllWmv2Avi.TFragment** param2)
     {
-        std._Nonscalar_ptr_iterator_tag _Nonscalar_ptr_iterator_tag = default(std._Nonscalar_ptr_iterator_tag);
-        return _Nonscalar_ptr_iterator_tag;
+        return default(std._Nonscalar_ptr_iterator_tag);
     }
 
     internal static DllWmv2Avi.TFragment_ms* UnwrapTrimFragmentMsIterator(DllWmv2Avi.TFragment_ms** _It)
@@ -3385,8 +3374,7 @@ internal unsafe partial class Module1
 
     internal static std._Nonscalar_ptr_iterator_tag TrimFragmentMsPointerCategory(DllWmv2Avi.TFragment_ms** param1, DllWmv2Avi.TFragment_ms** param2)
     {
-        std._Nonscalar_ptr_iterator_tag _Nonscalar_ptr_iterator_tag = default(std._Nonscalar_ptr_iterator_tag);
-        return _Nonscalar_ptr_iterator_tag;
+        return default(std._Nonscalar_ptr_iterator_tag);
     }
 
     internal static void DestroyTrimFragments(DllWmv2Avi.TFragment* _First, DllWmv2Avi.TFragment* _Last, std.TrimFragmentAllocator* _Al, std._Nonscalar_ptr_iterator_tag param3)
@@ -3395,8 +3383,7 @@ internal unsafe partial class Module1
 
     internal static std._Undefined_move_tag TrimFragmentMoveCategory(DllWmv2Avi.TFragment** param1)
     {
-        std._Undefined_move_tag _Undefined_move_tag = default(std._Undefined_move_tag);
-        return _Undefined_move_tag;
+        return default(std._Undefined_move_tag);
     }
 
     internal static void DestroyTrimFragmentsMs(DllWmv2Avi.TFragment_ms* _First, DllWmv2Avi.TFragment_ms* _Last, std.TrimFragmentMsAllocator* _Al, std._Nonscalar_ptr_iterator_tag param3)
@@ -3405,8 +3392,7 @@ internal unsafe partial class Module1
 
     internal static std._Undefined_move_tag TrimFragmentMsMoveCategory(DllWmv2Avi.TFragment_ms** param1)
     {
-        std._Undefined_move_tag _Undefined_move_tag = default(std._Undefined_move_tag);
-        return _Undefined_move_tag;
+        return default(std._Undefined_move_tag);
     }
 
     internal static void DestroyTrimFragmentAt(std.TrimFragmentAllocator* thisPtr, DllWmv2Avi.TFragment* _Ptr)
@@ -3448,7 +3434,7 @@ internal unsafe partial class Module1
         if (remaining == 0)
         {
             DestructTimestampGraph(thisPtr);
-            delete((void*)thisPtr);
+            delete(thisPtr);
         }
         return (uint)remaining;
     }
@@ -3468,9 +3454,9 @@ internal unsafe partial class Module1
         DestructTimestampGraph(thisPtr);
         if ((param1 & 1u) != 0u)
         {
-            delete((void*)thisPtr);
+            delete(thisPtr);
         }
-        return (void*)thisPtr;
+        return thisPtr;
     }
 
     internal static std.TimestampList* InitTimestampList(std.TimestampList* thisPtr)
@@ -3547,9 +3533,9 @@ internal unsafe partial class Module1
         DestructTrimmerWmv(thisPtr);
         if ((param1 & 1u) != 0u)
         {
-            delete((void*)thisPtr);
+            delete(thisPtr);
         }
-        return (void*)thisPtr;
+        return thisPtr;
     }
 
     internal static void* DeleteTrimmerMpeg(TrimmerMPEG* thisPtr, uint param1)
@@ -3557,9 +3543,9 @@ internal unsafe partial class Module1
         DestructTrimmerMpeg(thisPtr);
         if ((param1 & 1u) != 0u)
         {
-            delete((void*)thisPtr);
+            delete(thisPtr);
         }
-        return (void*)thisPtr;
+        return thisPtr;
     }
 
     internal static int TermCriticalSection(ATL.CComCriticalSection* thisPtr)
@@ -3689,7 +3675,7 @@ internal unsafe partial class Module1
 
     internal static void* GetStringDataChars(ATL.CStringData* thisPtr)
     {
-        return (void*)((byte*)thisPtr + 16);
+        return (byte*)thisPtr + 16;
     }
 
     internal static void AddStringDataRef(ATL.CStringData* thisPtr)
@@ -3721,8 +3707,8 @@ internal unsafe partial class Module1
     [SpecialName]
     internal static ATL.AtlString* CopyAtlString(ATL.AtlString* thisPtr, ATL.AtlString* strSrc)
     {
-        ATL.CStringData* num = (ATL.CStringData*)(*(int*)strSrc - 16);
-        *(int*)thisPtr = (int)((byte*)CloneStringData(num) + 16);
+        ATL.CStringData* data = (ATL.CStringData*)(*(int*)strSrc - 16);
+        *(int*)thisPtr = (int)((byte*)CloneStringData(data) + 16);
         return thisPtr;
     }
 
@@ -3738,7 +3724,7 @@ internal unsafe partial class Module1
 
     internal static void CopyCharsSafe(char* pchDest, uint nDestLen, char* pchSrc, int nChars)
     {
-        memcpy_s((void*)pchDest, nDestLen << 1, (void*)pchSrc, (uint)(nChars << 1));
+        memcpy_s(pchDest, nDestLen << 1, pchSrc, (uint)(nChars << 1));
     }
 
     internal static void ThrowFatalHresult()
