@@ -1,6 +1,6 @@
 using System;
 
-// The std::vector allocators and length checks that the vector helpers above call.
+// The std::vector allocators and length checks that the vector helpers in Module1.cs call.
 internal unsafe partial class Module1
 {
     internal static DllWmv2Avi.FramesInfo.Info* AllocateFrameInfos(std.FrameInfoAllocator* thisPtr, uint _Count)
